@@ -10,7 +10,7 @@ using System.Diagnostics;
 using System.DirectoryServices.ActiveDirectory;
 using System.Collections.Generic;
 using System.Text;
-using static EnumDictionary;
+using static AdUtils.EnumDictionary;
 using System.Security.Policy;
 using static UnattendedMassDeploymentTool.Program;
 

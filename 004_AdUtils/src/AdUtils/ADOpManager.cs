@@ -24,7 +24,7 @@ namespace AdUtils
                     {
                         Logger.Log.Info("CREDENTIAL_VALIDATION");
 
-                        if (commandData.network == (int)NetworkType.NETWORK_PC)
+                        if (commandData.network == (int)NetworkType.Domain)
                         {
                             return DllGateInterOp.CredentialAuthentication(commandData, somData);
                         }
@@ -34,7 +34,7 @@ namespace AdUtils
                 case "DO_DEPLOYMENT":
                     {
                         Logger.Log.Info("DO_DEPLOYMENT");
-                        if (commandData.network == (int)NetworkType.NETWORK_PC)
+                        if (commandData.network == (int)NetworkType.Domain)
                         {
                             var networkPCInstallationResonse = new install_agent_json_response_template();
                             if (DllGateInterOp.InterOpWMIRemoteDeployment(commandData, somData, out networkPCInstallationResonse))
@@ -67,7 +67,7 @@ namespace AdUtils
                     {
                         Logger.Log.Info("GET_DOMAIN_COMPUTER_LIST");
 
-                        if (commandData.network == (int)NetworkType.NETWORK_PC)
+                        if (commandData.network == (int)NetworkType.Domain)
                         {
                             if (ADActionUtil.PingMachine(commandData.domain_controller_name))
                             {

@@ -1,6 +1,6 @@
 namespace AdUtils
 {
-    using CSharpUtils;
+    using CSLogger = CSharpUtils.CSLogger;
     using Newtonsoft.Json;
     using System;
     using System.DirectoryServices.AccountManagement;

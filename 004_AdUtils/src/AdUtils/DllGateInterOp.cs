@@ -5,8 +5,8 @@ using System.Collections.Generic;
 using System.DirectoryServices.AccountManagement;
 using System.Linq;
 using System.Management;
-using static EnumDictionary;
-using static JsonHandler;
+using static AdUtils.EnumDictionary;
+using static AdUtils.JsonHandler;
 using static UnattendedMassDeploymentTool.Program;
 
 namespace AdUtils
@@ -110,7 +110,7 @@ namespace AdUtils
             if (ADActionUtil.PingMachine(processDetails.domain_controller_name))
             {
                 List<DomainDeviceDetail> domainComputerList = new List<DomainDeviceDetail>();
-                if (ADActionUtil.FetchDomainMahcineList(processDetails, out domainComputerList))
+                if (ADActionUtil.FetchDomainMahcineList(processDetails, ref domainComputerList))
                 {
                     somData.computers = domainComputerList;
                     somData.computers_count = domainComputerList.Count;
@@ -186,7 +186,7 @@ namespace AdUtils
                     machineName = processDetails.machine_name.Substring(0, 15);
                 }
 
-                if (ADActionUtil.GetGUIDOfAMachineinDomain(processDetails.domain_net_bios_name, machineName, out machineGuid))
+                if (ADActionUtil.GetGUIDOfAMachineinDomain(processDetails.domain_net_bios_name, machineName, ref machineGuid))
                 {
                     return JsonHandler.BuildResponse(ErrorCode.GuidFindSuccess, machineGuid);
                 }

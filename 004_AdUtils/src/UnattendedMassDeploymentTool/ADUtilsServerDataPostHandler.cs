@@ -1,7 +1,7 @@
 using System;
 using CSharpUtils.HTTPClientUtils.HTTPClient;
 using Newtonsoft.Json;
-using AdUtils.JsonHandler;
+using static AdUtils.JsonHandler;
 
 namespace UnattendedMassDeploymentTool
 {

@@ -1,5 +1,5 @@
 using AdUtils;
-using AdUtils.JsonHandler;
+using static AdUtils.JsonHandler;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using AdUtils.JsonHandler;
+using static AdUtils.JsonHandler;
 
 namespace UnattendedMassDeploymentTool
 {

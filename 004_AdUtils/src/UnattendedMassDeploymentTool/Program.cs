@@ -1,0 +1,32 @@
+using System;
+using System.Windows.Forms;
+using AdUtils;
+
+namespace UnattendedMassDeploymentTool
+{
+    public static class Program
+    {
+        public static class Logger
+        {
+            public static ADUtilLogger Log = new ADUtilLogger();
+        }
+
+        /// <summary>
+        /// "-pipe &lt;name&gt;" runs the IPC worker for the parent that owns that pipe; otherwise the window opens.
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            int pipeArg = Array.IndexOf(args, "-pipe");
+            if (pipeArg >= 0 && pipeArg + 1 < args.Length)
+            {
+                Logger.Log = new ADUtilLogger("ADUtilizerIPC", true);
+                AdUtilPipeManager.InitiateAdUtil(args[pipeArg + 1]);
+                return;
+            }
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new main_form());
+        }
+    }
+}
