@@ -12,7 +12,6 @@ namespace CSharpUtils.CSLogger
         void Debug(string text);
         void Info(string text);
         void Info(string format, params object[] args);
-        void Warning(string text);
         void Error(string text);
         void Fatal(string text);
     }
@@ -49,7 +48,6 @@ namespace CSharpUtils.CSLogger
         public void Debug(string text) { if (!IgnoreDebug) Write("DEBUG", text); }
         public void Info(string text) { Write("INFO", text); }
         public void Info(string format, params object[] args) { Write("INFO", string.Format(format, args)); }
-        public void Warning(string text) { Write("WARNING", text); }
         public void Error(string text) { Write("ERROR", text); }
         public void Fatal(string text) { Write("FATAL", text); }
 
