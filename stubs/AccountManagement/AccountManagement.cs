@@ -1,6 +1,6 @@
 // STAND-IN for System.DirectoryServices.AccountManagement (not in Mono): only the members the
 // deployment tool calls. The domain context is an LDAP server (the directory stand-in set up by
-// stubs/directory), reached through Mono's System.DirectoryServices; user names are the DNs the
+// stubs/directory), reached through System.DirectoryServices; user names are the DNs the
 // directory binds with.
 using System;
 using System.DirectoryServices;
@@ -48,7 +48,7 @@ namespace System.DirectoryServices.AccountManagement
             {
                 using (var entry = new DirectoryEntry("LDAP://" + Name, userName, password))
                 {
-                    return entry.NativeObject != null;
+                    return entry.Properties["objectClass"].Count >= 0;
                 }
             }
             catch (Exception)
@@ -75,12 +75,12 @@ namespace System.DirectoryServices.AccountManagement
         public static ComputerPrincipal FindByIdentity(PrincipalContext context, string identityValue)
         {
             using (var root = context.Root())
-            using (var searcher = new DirectorySearcher(root, "(&(objectClass=computer)(cn=" + identityValue + "))"))
+            using (var searcher = new DirectorySearcher(root) { Filter = "(&(objectClass=computer)(cn=" + identityValue + "))" })
             {
                 SearchResult result = searcher.FindOne();
                 if (result == null)
                     return null;
-                return new ComputerPrincipal { Name = identityValue, DistinguishedName = result.Properties["distinguishedName"].Count > 0 ? result.Properties["distinguishedName"][0].ToString() : result.Path };
+                return new ComputerPrincipal { Name = identityValue, DistinguishedName = result.Properties["distinguishedName"][0].ToString() };
             }
         }
     }
