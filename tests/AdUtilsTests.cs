@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using AdUtils;
 using Xunit;
 
 namespace Tests
@@ -26,6 +27,51 @@ namespace Tests
 
             File.WriteAllText(path, "no settings here\n");
             Assert.False(new ConfDetailExtractor(path).startConfDetailExtraction());
+        }
+    
+        [Fact]
+        public void ResponsesTakeTheTableTextAndSuccessFromTheErrorCode()
+        {
+            var ok = JsonHandler.BuildResponse(EnumDictionary.ErrorCode.GuidFindSuccess);
+            Assert.True(ok.is_success);
+            Assert.Equal(13, ok.response_code);
+            Assert.Equal("machine guid found successfully", ok.response_message);
+            var custom = JsonHandler.BuildResponse(EnumDictionary.ErrorCode.GuidFindFailure, "no such machine");
+            Assert.False(custom.is_success);
+            Assert.Equal("no such machine", custom.response_message);
+
+            var som = new JsonHandler.som_input_json_template { som_action_id = "a", name = "PC01", guid = "g" };
+            var installed = JsonHandler.BuildInstallAgentResponse(EnumDictionary.ErrorCode.WmiDeploymentSuccess, som);
+            Assert.Equal(1, installed.installation_status);
+            Assert.Equal(9, installed.error_code);
+            var failed = JsonHandler.BuildInstallAgentResponse(EnumDictionary.ErrorCode.WmiDeploymentFailure, som, "custom");
+            Assert.Equal(0, failed.installation_status);
+            Assert.Equal("custom", failed.error_message);
+            Assert.Equal("PC01", failed.name);
+        }
+
+        [Fact]
+        public void JsonIsValidatedBeforeUse()
+        {
+            Assert.False(JsonHandler.IsValidJson("  "));
+            Assert.False(JsonHandler.IsValidJson("{ \"a\": "));
+            Assert.True(JsonHandler.IsValidJson("42"));
+            Assert.True(JsonHandler.IsValidJson("{ \"a\": [1] }"));
+        }
+
+        [Fact]
+        public void ActionsOutsideADomainNetworkAndUnknownCommandsAreRefused()
+        {
+            var som = new JsonHandler.som_input_json_template { som_action_id = "a", domain_id = "d" };
+            var workgroup = new JsonHandler.process_details { network = (int)EnumDictionary.NetworkType.Workgroup };
+            var deploy = (JsonHandler.install_agent_json_response_template)ADOpManager.DoADAction(workgroup, "DO_DEPLOYMENT", som);
+            Assert.Equal((int)EnumDictionary.ErrorCode.InvalidActionForNetworkType, deploy.error_code);
+            var list = (JsonHandler.fetch_machine_details_json_response_temple)ADOpManager.DoADAction(workgroup, "GET_DOMAIN_COMPUTER_LIST", som);
+            Assert.Equal("invalid action for this type of network", list.error_message);
+            var credentials = (JsonHandler.credential_validation_json_response_template)ADOpManager.DoADAction(workgroup, "CREDENTIAL_VALIDATION", som);
+            Assert.False(credentials.is_success);
+            var unknown = (JsonHandler.credential_validation_json_response_template)ADOpManager.DoADAction(workgroup, "REBOOT", som);
+            Assert.Equal("Unknown command name: REBOOT", unknown.error_message);
         }
     }
 }

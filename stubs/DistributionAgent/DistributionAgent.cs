@@ -11,7 +11,10 @@ internal static class DistributionAgent
     {
         string commandLine = Environment.CommandLine;
         string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agent-commands.log");
-        File.AppendAllText(log, DateTime.Now.ToString("s") + " " + commandLine + Environment.NewLine);
+        // Several agents may run at once (one per computer), so the log is shared for writing.
+        using (var stream = new FileStream(log, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+        using (var writer = new StreamWriter(stream))
+            writer.WriteLine(DateTime.Now.ToString("s") + " " + commandLine);
         Console.WriteLine("agent stand-in: " + commandLine);
         return 0;
     }

@@ -11,7 +11,7 @@ agent="$here/../DistributionAgent/bin/Debug/net48/AssistDistributionAgent.exe"
 
 [ -f "$data/server.pid" ] && kill "$(cat "$data/server.pid")" 2>/dev/null || true
 rm -rf "$data" && mkdir -p "$data/files/installer"
-openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=localhost -addext subjectAltName=DNS:localhost \
+openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj "/O=web stand-in $(date +%s%N)/CN=localhost" -addext subjectAltName=DNS:localhost \
   -keyout "$data/key.pem" -out "$data/cert.pem" 2>/dev/null
 cert-sync --user "$data/cert.pem" >/dev/null
 
