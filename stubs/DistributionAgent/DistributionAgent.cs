@@ -11,10 +11,19 @@ internal static class DistributionAgent
     {
         string commandLine = Environment.CommandLine;
         string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agent-commands.log");
-        // Several agents may run at once (one per computer), so the log is shared for writing.
-        using (var stream = new FileStream(log, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
-        using (var writer = new StreamWriter(stream))
-            writer.WriteLine(DateTime.Now.ToString("s") + " " + commandLine);
+        // Several agents may run at once (one per computer): one that finds the log open waits its turn.
+        for (int attempt = 0; ; attempt++)
+        {
+            try
+            {
+                File.AppendAllText(log, DateTime.Now.ToString("s") + " " + commandLine + Environment.NewLine);
+                break;
+            }
+            catch (IOException) when (attempt < 100)
+            {
+                System.Threading.Thread.Sleep(20);
+            }
+        }
         Console.WriteLine("agent stand-in: " + commandLine);
         return 0;
     }
