@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 using System.Text;
 using AdUtils;
+using UnattendedMassDeploymentTool;
 using Xunit;
 
 namespace Tests
@@ -72,6 +75,31 @@ namespace Tests
             Assert.False(credentials.is_success);
             var unknown = (JsonHandler.credential_validation_json_response_template)ADOpManager.DoADAction(workgroup, "REBOOT", som);
             Assert.Equal("Unknown command name: REBOOT", unknown.error_message);
+        }
+    
+        [Fact]
+        public void ComputerAvailabilityDependsOnTheStoredStatusAndTheFormat()
+        {
+            var server = new app_server_interface();
+            var stored = new List<computer> { new computer("A", "D"), new computer("B", "D"), new computer("C", "E"), new computer("F", "D") };
+            stored[0].set_deployment_status("Yet to deploy", "");
+            stored[1].set_deployment_status("Deployment Failed", "x");
+            stored[2].set_deployment_status("Deployment Success", "");
+            stored[3].set_deployment_status("Failed to reach", "");
+            server.add_computer_wishlist(stored);
+
+            Assert.Equal(CheckState.Checked, server.is_computer_available("Z", "deploy"));
+            Assert.Equal(CheckState.Unchecked, server.is_computer_available("C", "deploy"));
+            Assert.Equal(CheckState.Indeterminate, server.is_computer_available("A", "deploy"));
+            Assert.Equal(CheckState.Checked, server.is_computer_available("A", "deploy"));
+            Assert.Equal(CheckState.Unchecked, server.is_computer_available("B", "Yet to deploy"));
+            Assert.Equal(CheckState.Indeterminate, server.is_computer_available("F", "Yet to deploy"));
+
+            server.update_deployment_status("B", "D", "Deployment Success", "ok");
+            Assert.Equal("Deployment Success", server.get_previous_deployment_status("B", "D"));
+            Assert.Equal("", server.get_previous_deployment_status("B", "E"));
+            server.remove_computers_of_domain("D");
+            Assert.Equal(1, server.get_computers_count());
         }
     }
 }

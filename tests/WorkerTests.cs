@@ -18,6 +18,7 @@ namespace Tests
     /// message per job. Needs the directory and web-server stand-ins (stubs/directory,
     /// stubs/web) running, as .ci/run starts them.
     /// </summary>
+    [Collection("stand-ins")]
     public class WorkerTests
     {
         private static readonly string WebData = Environment.GetEnvironmentVariable("WEB_STANDIN_DATA") ?? "/tmp/web-standin";

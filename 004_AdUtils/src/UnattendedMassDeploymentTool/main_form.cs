@@ -134,10 +134,11 @@ namespace UnattendedMassDeploymentTool
                 DialogResult result = form.ShowDialog(this);
                 if (result != DialogResult.OK && result != DialogResult.Yes)
                     return;
-                domain d = form.get_current_domain();
                 save_state();
                 if (result == DialogResult.Yes && !deployer.IsBusy)
                 {
+                    // Saving encrypted the passwords of the domains it held, so the reloaded domain is used.
+                    domain d = appserver.get_domain(form.get_current_domain().get_domain_name());
                     status_label.Text = "Deploying...";
                     deployer.RunWorkerAsync(new KeyValuePair<domain, List<computer>>(d, new List<computer>(form.install_computers)));
                 }

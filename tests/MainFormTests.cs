@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using UnattendedMassDeploymentTool;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The window as a user drives it, under Xvfb, against the directory stand-in: dialogs are
+    /// answered by a timer on the UI thread while the window waits on them.
+    /// </summary>
+    [Collection("stand-ins")]
+    public class MainFormTests : IDisposable
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+        private const string User = "cn=Administrator,cn=Users,dc=corp,dc=local";
+        private readonly string dataDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly string domainsFile;
+
+        public MainFormTests()
+        {
+            Environment.SetEnvironmentVariable("localappdata", dataDir);
+            domainsFile = (string)typeof(app_server_interface).GetField("domains_filename", Private).GetValue(new app_server_interface());
+            // On Windows the meeting application has made this folder.
+            Directory.CreateDirectory(Path.GetDirectoryName(domainsFile.Replace('\\', '/')));
+        }
+
+        public void Dispose()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                form.Dispose();
+        }
+
+        private static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, Private).GetValue(target);
+        }
+
+        private static void Call(object target, string name, params object[] args)
+        {
+            target.GetType().GetMethod(name, Private | BindingFlags.Public).Invoke(target, args);
+        }
+
+        /// <summary>Runs answer on the first open form of type T once ready says so, while the caller's dialog is up.</summary>
+        private static void Answer<T>(Func<T, bool> ready, Action<T> answer) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            DateTime until = DateTime.Now.AddSeconds(60);
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+                if (DateTime.Now > until)
+                {
+                    timer.Stop();
+                    form?.Close();
+                }
+                else if (form != null && ready(form))
+                {
+                    timer.Stop();
+                    answer(form);
+                }
+            };
+            timer.Start();
+        }
+
+        private static void AnswerMessageBox(Action<string> seen)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                if (box == null)
+                    return;
+                timer.Stop();
+                seen(box.GetType().GetField("msgbox_text", Private)?.GetValue(box) as string ?? box.Text);
+                box.Close();
+            };
+            timer.Start();
+        }
+
+        private void AddDomain(main_form window, string password)
+        {
+            Answer<add_domain_form>(f => true, f =>
+            {
+                ((TextBox)Field(f, "domain_name_txt")).Text = "CORP";
+                ((TextBox)Field(f, "Domain_FQDN_txt")).Text = "corp.local";
+                ((TextBox)Field(f, "domain_controller_name_txt")).Text = "dc01.corp.local";
+                ((TextBox)Field(f, "username_txt")).Text = User;
+                ((TextBox)Field(f, "password_txt")).Text = password;
+                Call(f, "add_button_Click", f, EventArgs.Empty);
+            });
+            Call(window, "add_or_edit_domain", new object[] { null });
+        }
+
+        [Fact]
+        public void DomainIsValidatedSavedEncryptedEditedAndRemoved()
+        {
+            var window = new main_form();
+            window.Show();
+            string message = null;
+            AnswerMessageBox(text => message = text);
+            AddDomain(window, "wrong");
+            Assert.Equal("credential validation failed", message);
+            Assert.False(File.Exists(domainsFile.Replace('\\', '/')));
+
+            AddDomain(window, "Passw0rd!");
+            JArray saved = JArray.Parse(File.ReadAllText(domainsFile.Replace('\\', '/')));
+            Assert.Equal("CORP", (string)saved[0]["domain_name"]);
+            Assert.NotEqual("Passw0rd!", (string)saved[0]["password"]);
+            Assert.Equal("Passw0rd!", new app_server_interface().get_saved_domains(ref message)[0].get_password());
+
+            Answer<add_domain_form>(f => true, f =>
+            {
+                ((TextBox)Field(f, "Domain_FQDN_txt")).Text = "corp.local";
+                ((TextBox)Field(f, "domain_controller_name_txt")).Text = "localhost";
+                ((TextBox)Field(f, "password_txt")).Text = "Passw0rd!";
+                Call(f, "add_button_Click", f, EventArgs.Empty);
+            });
+            Call(window, "add_or_edit_domain", new app_server_interface().get_saved_domains(ref message)[0]);
+            Assert.Equal("localhost", new app_server_interface().get_saved_domains(ref message)[0].get_domain_controller_name());
+
+            Call(window, "remove_domain_button_Click", window, EventArgs.Empty);
+            Assert.Empty(new app_server_interface().get_saved_domains(ref message));
+        }
+    
+        /// <summary>Waits in the add computers dialog for the domain's computers, ticks these and unticks the last, then clicks the button.</summary>
+        private static void ChooseComputers(string button, params string[] ticks)
+        {
+            Answer<add_computers_form>(f => ((System.Data.DataTable)Field(f, "all_computers_list")).Rows.Count >= 3, f =>
+            {
+                var grid = (DataGridView)Field(f, "all_computers");
+                foreach (string name in ticks.Concat(new[] { ticks.Last() }))
+                {
+                    int row = grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[1].Value == name).Index;
+                    Call(f, "all_computers_CellMouseUp", grid, new DataGridViewCellMouseEventArgs(0, row, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+                }
+                Call(f, button, f, EventArgs.Empty);
+            });
+        }
+
+        private static string[] Rows(main_form window)
+        {
+            var grid = (DataGridView)Field(window, "computers_grid");
+            return grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[2].Value).OrderBy(r => r).ToArray();
+        }
+
+        [Fact]
+        public void ComputersAreFetchedWishListedAndKeptAcrossARestart()
+        {
+            var window = new main_form();
+            window.Show();
+            AddDomain(window, "Passw0rd!");
+            ChooseComputers("add_button_Click", "PC01", "PC02", "PC03");
+            Call(window, "add_computers_clicked", window, EventArgs.Empty);
+            Assert.Equal(new[] { "PC01|Yet to deploy", "PC02|Yet to deploy" }, Rows(window));
+            window.Dispose();
+
+            var restarted = new main_form();
+            Assert.Equal(new[] { "PC01|Yet to deploy", "PC02|Yet to deploy" }, Rows(restarted));
+        }
+
+        [Fact]
+        public void ChosenComputersAreDeployedThroughTheShareAndTheAgent()
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            string agentLog = Path.Combine(baseDir, "AssistURSInstaller", "agent-commands.log");
+            if (!File.Exists(Path.Combine(baseDir, "AssistURSInstaller", "VelraVex.exe")))
+                ZipFile.ExtractToDirectory(Path.Combine(Environment.GetEnvironmentVariable("WEB_STANDIN_DATA") ?? "/tmp/web-standin", "files", "installer", "AssistURSInstaller.zip"), baseDir);
+            File.Delete(agentLog);
+            File.Delete("/PC02/ADMIN$/VelraVex.exe");
+
+            var window = new main_form();
+            window.Show();
+            AddDomain(window, "Passw0rd!");
+            ChooseComputers("deploy_button_Click", "PC01", "PC02", "PC03");
+            Call(window, "add_computers_clicked", window, EventArgs.Empty);
+            for (int i = 0; i < 600 && ((Label)Field(window, "status_label")).Text != "Deployment finished."; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(100);
+            }
+            Assert.Equal(new[] { "PC01|Deployment Success", "PC02|Deployment Success" }, Rows(window));
+            Assert.True(File.Exists("/PC02/ADMIN$/VelraVex.exe"));
+            string commands = File.ReadAllText(agentLog);
+            Assert.Contains(@"\PC01 -u CORP\" + User, commands);
+            Assert.Contains(@"\PC02 -u CORP\" + User, commands);
+        }
+    }
+}
