@@ -50,8 +50,9 @@ namespace Tests
                         string job = Path.Combine(DataDir, "spool", printer, "job.pdf");
                         File.WriteAllText(job + ".tmp", "%PDF");
                         File.Move(job + ".tmp", job);
-                        var reader = new StreamReader(client);
-                        Assert.Equal(printer + "|" + job, reader.ReadLine());
+                        var line = System.Threading.Tasks.Task.Run(() => new StreamReader(client).ReadLine());
+                        Assert.True(line.Wait(10000), "no job reached the pipe client");
+                        Assert.Equal(printer + "|" + job, line.Result);
                     }
                 }
                 finally
