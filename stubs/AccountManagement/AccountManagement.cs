@@ -48,7 +48,7 @@ namespace System.DirectoryServices.AccountManagement
             {
                 using (var entry = new DirectoryEntry("LDAP://" + Name, userName, password))
                 {
-                    return entry.Properties["objectClass"].Count >= 0;
+                    return entry.Properties["objectClass"].Value != null;
                 }
             }
             catch (Exception)

@@ -34,7 +34,6 @@ namespace System.DirectoryServices
         {
             get { ResultPropertyValueCollection v; return values.TryGetValue(name, out v) ? v : new ResultPropertyValueCollection(new object[0]); }
         }
-        public ICollection PropertyNames { get { return values.Keys; } }
     }
 
     public class PropertyValueCollection
@@ -42,7 +41,6 @@ namespace System.DirectoryServices
         private readonly ResultPropertyValueCollection values;
         internal PropertyValueCollection(ResultPropertyValueCollection values) { this.values = values; }
         public object Value { get { return values.Count == 0 ? null : values.Count == 1 ? values[0] : values.Cast<object>().ToArray(); } }
-        public int Count { get { return values.Count; } }
     }
 
     public class PropertyCollection
