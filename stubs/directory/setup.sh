@@ -11,7 +11,8 @@ password=${DIRECTORY_PASSWORD:-Passw0rd!}
 computers=${DIRECTORY_COMPUTERS:-PC01 PC02 PC03}
 
 command -v slapd >/dev/null || DEBIAN_FRONTEND=noninteractive apt-get install -y -qq slapd ldap-utils >/dev/null
-[ -f "$data/slapd.pid" ] && kill "$(cat "$data/slapd.pid")" 2>/dev/null && sleep 1 || true
+# Any slapd on this machine (an earlier stand-in, or the package's own service) gives way.
+pkill -x slapd && sleep 1 || true
 rm -rf "$data" && mkdir -p "$data/db"
 
 names="corp.local dc01.corp.local dc01"
