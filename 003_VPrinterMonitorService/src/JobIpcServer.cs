@@ -69,9 +69,6 @@ namespace VPrinter.MonitorService
                 catch (OperationCanceledException)
                 {
                 }
-                catch (AggregateException ex) when (ex.InnerException is OperationCanceledException)
-                {
-                }
                 catch (IOException ex)
                 {
                     _log.Info("IPC client disconnected: " + ex.Message);

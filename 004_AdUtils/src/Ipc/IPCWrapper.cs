@@ -98,29 +98,28 @@ namespace PelleDex
 
         public void Send(Message message)
         {
-            outgoing.Add(new Ipc.IPCMessage
+            outgoing.Add(ToIpcMessage(message));
+        }
+
+        public void SendAck(Message message, string text)
+        {
+            var ack = ToIpcMessage(new Message { CommandName = message.CommandName, CommandValue = message.CommandValue, MessageContent = text, MessageType = IPCMessageType.ACK });
+            ack.Ack = true;
+            ack.AckForEvent = message.CommandValue ?? "";
+            ack.AckForMsgId = message.MessageID ?? "";
+            outgoing.Add(ack);
+        }
+
+        private static Ipc.IPCMessage ToIpcMessage(Message message)
+        {
+            return new Ipc.IPCMessage
             {
                 MessageId = message.MessageID,
                 MessageContent = ByteString.CopyFrom(message.MessageContent ?? "", Encoding.UTF8),
                 MessageType = (Ipc.IPCMessageType)message.MessageType,
                 Cmd = new Ipc.IPCCommand { CommandCategory = (Ipc.IPCCommandCategory)message.CommandName, CommandVal = message.CommandValue ?? "" },
                 Timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
-            });
-        }
-
-        public void SendAck(Message message, string text)
-        {
-            outgoing.Add(new Ipc.IPCMessage
-            {
-                MessageId = Guid.NewGuid().ToString(),
-                MessageContent = ByteString.CopyFrom(text ?? "", Encoding.UTF8),
-                MessageType = Ipc.IPCMessageType.Ack,
-                Cmd = new Ipc.IPCCommand { CommandCategory = (Ipc.IPCCommandCategory)message.CommandName, CommandVal = message.CommandValue ?? "" },
-                Ack = true,
-                AckForEvent = message.CommandValue ?? "",
-                AckForMsgId = message.MessageID ?? "",
-                Timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
-            });
+            };
         }
 
         /// <summary>
