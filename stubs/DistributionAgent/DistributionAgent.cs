@@ -11,12 +11,21 @@ internal static class DistributionAgent
     {
         string commandLine = Environment.CommandLine;
         string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agent-commands.log");
-        // Several agents may run at once (one per computer): one that finds the log open waits its turn.
+        // Several agents may run at once (one per computer): one that finds the log locked waits its turn,
+        // and each writes at the end as it finds it once it holds the lock.
+        byte[] line = System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("s") + " " + commandLine + Environment.NewLine);
         for (int attempt = 0; ; attempt++)
         {
             try
             {
-                File.AppendAllText(log, DateTime.Now.ToString("s") + " " + commandLine + Environment.NewLine);
+                using (var stream = new FileStream(log, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+                {
+                    stream.Lock(0, 1);
+                    stream.Seek(0, SeekOrigin.End);
+                    stream.Write(line, 0, line.Length);
+                    stream.Flush();
+                    stream.Unlock(0, 1);
+                }
                 break;
             }
             catch (IOException) when (attempt < 100)
