@@ -28,8 +28,10 @@ namespace VPrinter.MonitorService
 
         public void Start()
         {
-            _thread = new Thread(Serve) { IsBackground = true, Name = "JobIpcServer" };
-            _thread.Start();
+            // Start runs on a task of its own, so Stop may come at any time: it sees the thread only once started.
+            var thread = new Thread(Serve) { IsBackground = true, Name = "JobIpcServer" };
+            thread.Start();
+            _thread = thread;
             _log.Info("IPC server listening on pipe " + PipeName);
         }
 
