@@ -137,6 +137,8 @@ namespace Tests
                 ["installation_arguments"] = new JObject { ["product_id"] = 7, ["download_url"] = "/installer/AssistURSInstaller.zip" },
                 ["command_api_data"] = ApiData(device)
             }.ToString();
+            string httpLog = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EvdezaMeeting", "log", "SOMActionHttp.log");
+            long httpLogStart = File.Exists(httpLog) ? new FileInfo(httpLog).Length : 0;
             using (var parent = new Parent())
             {
                 Assert.Equal("ADUtilized accepted", parent.Send("DO_DEPLOYMENT", batch));
@@ -149,6 +151,11 @@ namespace Tests
             string commands = File.ReadAllText(Path.Combine(BaseDir, "AssistURSInstaller", "agent-commands.log"));
             Assert.Contains(@"\PC02 -u CORP\cn=Administrator", commands);
             Assert.Contains("-guid g1 -wsn " + WebServer + " -productID", commands);
+            using (var log = new FileStream(httpLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                log.Seek(httpLogStart, SeekOrigin.Begin);
+                Assert.Contains("File Downloaded Successfully | Path : " + Path.Combine(BaseDir, "AssistURSInstaller.zip") + ", StatusCode : OK", new StreamReader(log).ReadToEnd());
+            }
         }
 
         [Fact]

@@ -17,6 +17,9 @@ namespace UnattendedMassDeploymentTool
         [STAThread]
         static void Main(string[] args)
         {
+            // The HTTP client logs through CSharpUtils.Logger.Logger.Instance, in both modes.
+            new CSharpUtils.Logger.Logger().InitializeLogger(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                "EvdezaMeeting", "log", ADUtilsServerDataPostHandler.LogsFileName + ".log"), true);
             int pipeArg = Array.IndexOf(args, "-pipe");
             if (pipeArg >= 0 && pipeArg + 1 < args.Length)
             {
