@@ -23,6 +23,9 @@ internal static class InstallerHost
             return 2;
         }
         var context = new InstallContext(null, parameters);
+        // Mono's InstallContext lower-cases the values too; the Windows Installer hands them on as given.
+        foreach (string parameter in parameters)
+            context.Parameters[parameter.Substring(0, parameter.IndexOf('='))] = parameter.Substring(parameter.IndexOf('=') + 1);
         foreach (Type type in Assembly.LoadFrom(path).GetTypes().Where(t => typeof(Installer).IsAssignableFrom(t)
             && t.GetCustomAttributes(typeof(RunInstallerAttribute), false).Cast<RunInstallerAttribute>().Any(r => r.RunInstaller)))
         {
