@@ -129,7 +129,7 @@ namespace Tests
             Assert.Empty(new app_server_interface().get_saved_domains(ref message));
         }
     
-        /// <summary>Waits in the add computers dialog for the domain's computers, ticks these and unticks the last, then clicks the button.</summary>
+        /// <summary>Waits in the add computers dialog for the domain's computers, ticks these and unticks the last, then clicks the button if it can be reached.</summary>
         private static void ChooseComputers(string button, params string[] ticks)
         {
             Answer<add_computers_form>(f => ((System.Data.DataTable)Field(f, "all_computers_list")).Rows.Count >= 3, f =>
@@ -140,7 +140,12 @@ namespace Tests
                     int row = grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[1].Value == name).Index;
                     Call(f, "all_computers_CellMouseUp", grid, new DataGridViewCellMouseEventArgs(0, row, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
                 }
-                Call(f, button, f, EventArgs.Empty);
+                // A user reaches the button only where it lies inside the dialog.
+                var control = (Control)Field(f, button.Replace("_Click", ""));
+                if (f.ClientRectangle.Contains(f.RectangleToClient(control.RectangleToScreen(control.ClientRectangle))))
+                    Call(f, button, f, EventArgs.Empty);
+                else
+                    f.Close();
             });
         }
 

@@ -131,6 +131,8 @@ namespace UnattendedMassDeploymentTool
                 form.set_appserver(appserver);
                 if (selected_domain() != null)
                     form.show_computers_of_domain(selected_domain());
+                // Mono scales the dialog for its font, then its children once more: its designed size lays it out anew.
+                form.ClientSize = new Size(900, 500);
                 DialogResult result = form.ShowDialog(this);
                 if (result != DialogResult.OK && result != DialogResult.Yes)
                     return;
