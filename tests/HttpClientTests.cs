@@ -105,12 +105,45 @@ namespace Tests
                 Assert.Equal(200, status);
                 Assert.Equal("content of /files/setup.zip", File.ReadAllText(Path.Combine(dir, "setup.zip")));
 
+                client.DownloadFile(server.BaseUrl + "/files/setup.zip?v=2", ref status, IntPtr.Zero, dir);
+                Assert.Equal("content of /files/setup.zip?v=2", File.ReadAllText(Path.Combine(dir, "setup.zip")));
+
                 client.DownloadFile(server.BaseUrl + "/files/setup.zip", ref status, IntPtr.Zero, dir, "renamed.bin");
                 Assert.True(File.Exists(Path.Combine(dir, "renamed.bin")));
 
                 client.DownloadFile(server.BaseUrl + "/gone.txt", ref status, IntPtr.Zero, dir);
                 Assert.Equal(404, status);
                 Assert.False(File.Exists(Path.Combine(dir, "gone.txt")));
+            }
+        }
+
+        /// <summary>A UI thread's context: what is posted to it waits for the caller, who is blocked in the call.</summary>
+        private sealed class UnpumpedContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
+        }
+
+        [Fact]
+        public void UploadsSendTheFilesTypeAndDoNotWaitOnTheCallersContext()
+        {
+            using (var server = new LocalHttpServer((r, resp) => "ok"))
+            {
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+                File.WriteAllText(file, "report");
+                var client = Direct();
+                int multipart = 0, upload = 0; string body = "";
+                var caller = new Thread(() =>
+                {
+                    SynchronizationContext.SetSynchronizationContext(new UnpumpedContext());
+                    client.SendRequestForPost(server.BaseUrl + "/form", file, ref multipart, ref body, POST_TYPE.MULTIPART_FORMDATA);
+                    client.SendRequestForPost(server.BaseUrl + "/raw", file, ref upload, ref body, POST_TYPE.FILE_UPLOAD);
+                }) { IsBackground = true };
+                caller.Start();
+                Assert.True(caller.Join(20000), "the upload waits on the caller's context");
+                Assert.Equal(200, multipart);
+                Assert.Equal(200, upload);
+                Assert.Contains("Content-Type: text/plain", server.Requests[0].Body);
+                Assert.Equal("text/plain", server.Requests[1].ContentType);
             }
         }
 

@@ -92,15 +92,15 @@ namespace Http_Client
             {
                 if (!String.IsNullOrWhiteSpace(urladdress))
                 {
-                    // A bare host or IP is accepted as it stands. Anything else is parsed as an
-                    // absolute URI and reduced to its host, so a scheme or port in the proxy
-                    // string is dropped. An empty or unparseable value yields "" and records the
-                    // exception message.
+                    // A bare host or IP is accepted as it stands. Anything else is parsed as a
+                    // URI (host:port without a scheme as http://host:port) and reduced to its
+                    // host, so a scheme or port in the proxy string is dropped. An empty or
+                    // unparseable value yields "" and records the exception message.
                     if (Uri.CheckHostName(urladdress) != UriHostNameType.Unknown)
                         hostname = urladdress;
                     else
                     {
-                        Uri uriadress = new Uri(urladdress);
+                        Uri uriadress = new Uri(urladdress.Contains("://") ? urladdress : "http://" + urladdress);
                         hostname = uriadress.Host;
                     }
                 }
@@ -126,6 +126,7 @@ namespace Http_Client
                 // Any proxy port is passed through unchanged, even when the hostname resolved to
                 // empty.
                 IClient client = factory.CreateClient(clientType, CheckvalidHostname(proxyhostname), proxyport, proxyusername, proxypassword);
+                httpClient?.Dispose();
                 httpClient = client.getClient();
             }
             catch (Exception ex)
@@ -320,15 +321,15 @@ namespace Http_Client
                                 // posted.
                                 using (StreamContent fileContent = new StreamContent(File.OpenRead(content)))
                                 {
-                                    byte[] result = await fileContent.ReadAsByteArrayAsync();
+                                    byte[] result = await fileContent.ReadAsByteArrayAsync().ConfigureAwait(false);
                                     using (var byteContent = new ByteArrayContent(result))
                                     {
-                                        byteContent.Headers.ContentType = MediaTypeHeaderValue.Parse(PostMediaType);
+                                        byteContent.Headers.ContentType = MediaTypeHeaderValue.Parse(GetContentType(Path.GetFileName(content)));
                                         // The form field name is the file name without its
                                         // extension, and the uploaded file name keeps the
                                         // extension.
                                         content_data.Add(byteContent,Path.GetFileNameWithoutExtension(content), Path.GetFileName(content));
-                                        response = await httpClient.PostAsync(urlAdd, content_data);
+                                        response = await httpClient.PostAsync(urlAdd, content_data).ConfigureAwait(false);
                                     }
                                 }
                             }
@@ -338,7 +339,7 @@ namespace Http_Client
                         {
                             using (StreamContent fileContent = new StreamContent(File.OpenRead(content)))
                             {
-                                byte[] result = await fileContent.ReadAsByteArrayAsync();
+                                byte[] result = await fileContent.ReadAsByteArrayAsync().ConfigureAwait(false);
                                 using (var byteContent = new ByteArrayContent(result))
                                 {
                                     // The part's Content-Type comes from the extension through
@@ -346,7 +347,7 @@ namespace Http_Client
                                     // application/octet-stream.
                                     string fileType = GetContentType(System.IO.Path.GetFileName(content));
                                     byteContent.Headers.ContentType = MediaTypeHeaderValue.Parse(fileType);
-                                    response = await httpClient.PostAsync(urlAdd, byteContent);
+                                    response = await httpClient.PostAsync(urlAdd, byteContent).ConfigureAwait(false);
                                 }
                             }
                         }
@@ -629,10 +630,9 @@ namespace Http_Client
                     {
                         SetCallback(downloadProgressCallbackFnPtr);
                     }
-                    // The default file name is the last path segment of the URL string as given,
-                    // so a query string becomes part of the name. OutputFileNameWithExtension
-                    // overrides it when non-empty.
-                    string OutputFileName = System.IO.Path.GetFileName(url);
+                    // The default file name is the last path segment of the URL, without its query
+                    // string or fragment. OutputFileNameWithExtension overrides it when non-empty.
+                    string OutputFileName = System.IO.Path.GetFileName(url.Split('?', '#')[0]);
 
                     if (!String.IsNullOrEmpty(OutputFileNameWithExtension))
                     {

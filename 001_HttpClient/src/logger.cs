@@ -190,8 +190,7 @@ namespace Http_Client
         private void WriteFormattedLog(LogLevel level, string text)
         {
             string date = DateTime.Now.ToString(datetimeFormat);
-            // "hh" is a 12-hour clock without an AM/PM mark, so 1 PM and 1 AM both appear as 01.
-            string time = DateTime.Now.ToString("hh:mm:ss:ffff");
+            string time = DateTime.Now.ToString("HH:mm:ss:ffff");
             string process_id = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
             string message;
 

@@ -74,10 +74,10 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
         // HELPER FUNCTIONS 
         private string CheckvalidHostname(string urladdress)
         {
-            // Accepts either a bare host name or address, which is returned unchanged, or an
-            // absolute URI, which is reduced to its Host. Any port in the URI is dropped, so the
-            // port must come through proxyport. Null or whitespace gives "". A parse failure
-            // stores its message and also returns "".
+            // Accepts either a bare host name or address, which is returned unchanged, or a URI
+            // (host:port without a scheme as http://host:port), which is reduced to its Host. Any
+            // port in the URI is dropped, so the port must come through proxyport. Null or
+            // whitespace gives "". A parse failure stores its message and also returns "".
             string hostname = "";
             try
             {
@@ -89,7 +89,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                     }
                     else
                     {
-                        Uri uri = new Uri(urladdress);
+                        Uri uri = new Uri(urladdress.Contains("://") ? urladdress : "http://" + urladdress);
                         hostname = uri.Host;
                     }
                 }
@@ -112,6 +112,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
             {
                 ClientFactory clientfactory = new ClientFactory();
                 IClient client = clientfactory.CreateClient(clientType, CheckvalidHostname(proxyhostname), proxyport, proxyusername, proxypassword);
+                httpClient?.Dispose();
                 httpClient = client.getClient();
 
 
@@ -477,7 +478,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                                             {
                                                 fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse(MimeMapping.GetMimeMapping(content));
                                                 multipartFormData.Add(fileContent, "file", Path.GetFileName(content));
-                                                reqResponse = await httpClient.PostAsync(urlAdd, multipartFormData);
+                                                reqResponse = await httpClient.PostAsync(urlAdd, multipartFormData).ConfigureAwait(false);
                                             }
                                         }
                                     }
@@ -511,13 +512,13 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                                                 multipartFormData.Add(new StringContent(content, Encoding.UTF8), "data");
                                             }
 
-                                            reqResponse = await httpClient.PostAsync(urlAdd, multipartFormData);
+                                            reqResponse = await httpClient.PostAsync(urlAdd, multipartFormData).ConfigureAwait(false);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    reqResponse = await httpClient.PostAsync(urlAdd, new StringContent(content, Encoding.UTF8, mediaType));
+                                    reqResponse = await httpClient.PostAsync(urlAdd, new StringContent(content, Encoding.UTF8, mediaType)).ConfigureAwait(false);
                                 }
                             }
                             else if (post_type == POST_TYPE.FILE_UPLOAD)
@@ -529,12 +530,12 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                                 using (StreamContent fileContent = new StreamContent(File.OpenRead(content)))
                                 {
                                     var readAsStreamTask = fileContent.ReadAsByteArrayAsync();
-                                    var fileData = await readAsStreamTask;
+                                    var fileData = await readAsStreamTask.ConfigureAwait(false);
                                     using (var sendFileData = new ByteArrayContent(fileData))
                                     {
                                         string filecontentType = GetContentType(Path.GetFileName(content));
                                         sendFileData.Headers.ContentType = MediaTypeHeaderValue.Parse(filecontentType);
-                                        reqResponse = await httpClient.PostAsync(urlAdd, sendFileData);
+                                        reqResponse = await httpClient.PostAsync(urlAdd, sendFileData).ConfigureAwait(false);
                                     }
                                 }
                             }
