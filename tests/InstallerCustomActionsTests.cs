@@ -72,7 +72,7 @@ namespace Tests
 
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(MachineKey))
             {
-                Assert.Equal("tok", key.GetValue("QuickSupportTokn"));
+                Assert.Equal("tok", key.GetValue("QuickSupportToken"));
                 Assert.Equal("localhost:8443", key.GetValue("WebServer"));
                 Assert.Equal("us", key.GetValue("DC"));
                 Assert.Null(key.GetValue("pathForQuickSupport"));

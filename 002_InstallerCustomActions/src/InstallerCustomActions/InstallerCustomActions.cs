@@ -233,7 +233,7 @@ namespace InstallerCustomActions
                         return;
                     }
 
-                    WriteIfPresent(key, parsedData, REG_QUICK_SUPPORT_TOKEN, "QuickSupportTokn");
+                    WriteIfPresent(key, parsedData, REG_QUICK_SUPPORT_TOKEN, REG_QUICK_SUPPORT_TOKEN);
                     WriteIfPresent(key, parsedData, REG_WEB_SERVER, REG_WEB_SERVER);
                     WriteIfPresent(key, parsedData, REG_DC, REG_DC);
                     WriteIfPresent(key, parsedData, REG_PATH_FOR_QUICK_SUPPORT, REG_PATH_FOR_QUICK_SUPPORT);

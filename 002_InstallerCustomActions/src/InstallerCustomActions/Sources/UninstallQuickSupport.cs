@@ -149,13 +149,15 @@ namespace InstallerCustomActions.Sources
                     }
                     else
                     {
-                        Process connectProcess = new Process()
+                        using (Process connectProcess = new Process()
                         {
                             StartInfo = { UseShellExecute = false, FileName = connectPath, Arguments =  cmdLine, CreateNoWindow = true },
                             EnableRaisingEvents = true
-                        };
-                        sucess = connectProcess.Start();
-                        connectProcess.WaitForExit();
+                        })
+                        {
+                            sucess = connectProcess.Start();
+                            connectProcess.WaitForExit();
+                        }
                         if (log != null)
                             log.Trace($"Launching connect - path:{connectPath} - cmd_line:{cmdLine} - status:{sucess}");
                     }
