@@ -71,6 +71,7 @@ namespace Tests
             Assert.Equal((int)EnumDictionary.ErrorCode.InvalidActionForNetworkType, deploy.error_code);
             var list = (JsonHandler.fetch_machine_details_json_response_temple)ADOpManager.DoADAction(workgroup, "GET_DOMAIN_COMPUTER_LIST", som);
             Assert.Equal("invalid action for this type of network", list.error_message);
+            Assert.Equal((int)EnumDictionary.ErrorCode.InvalidActionForNetworkType, list.error_code);
             var credentials = (JsonHandler.credential_validation_json_response_template)ADOpManager.DoADAction(workgroup, "CREDENTIAL_VALIDATION", som);
             Assert.False(credentials.is_success);
             var unknown = (JsonHandler.credential_validation_json_response_template)ADOpManager.DoADAction(workgroup, "REBOOT", som);

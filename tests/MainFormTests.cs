@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -69,7 +70,7 @@ namespace Tests
             timer.Start();
         }
 
-        private static void AnswerMessageBox(Action<string> seen)
+        private static System.Windows.Forms.Timer AnswerMessageBox(Action<string> seen)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
@@ -82,9 +83,10 @@ namespace Tests
                 box.Close();
             };
             timer.Start();
+            return timer;
         }
 
-        private void AddDomain(main_form window, string password)
+        private void AddDomain(main_form window, string password, Action<add_domain_form> afterAdd = null)
         {
             Answer<add_domain_form>(f => true, f =>
             {
@@ -94,6 +96,7 @@ namespace Tests
                 ((TextBox)Field(f, "username_txt")).Text = User;
                 ((TextBox)Field(f, "password_txt")).Text = password;
                 Call(f, "add_button_Click", f, EventArgs.Empty);
+                afterAdd?.Invoke(f);
             });
             Call(window, "add_or_edit_domain", new object[] { null });
         }
@@ -127,19 +130,59 @@ namespace Tests
 
             Call(window, "remove_domain_button_Click", window, EventArgs.Empty);
             Assert.Empty(new app_server_interface().get_saved_domains(ref message));
+
+            // Closed while the check runs: its end shows nothing.
+            message = null;
+            BackgroundWorker validator = null;
+            System.Windows.Forms.Timer boxes = AnswerMessageBox(text => message = text);
+            AddDomain(window, "wrong", f =>
+            {
+                validator = (BackgroundWorker)Field(f, "domain_validator");
+                Call(f, "close_button_Click", f, EventArgs.Empty);
+            });
+            for (int i = 0; i < 300 && validator.IsBusy; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(100);
+            }
+            Application.DoEvents();
+            boxes.Stop();
+            Assert.Null(message);
+        }
+
+        [Fact]
+        public void SavingKeepsThePasswordsInMemoryPlain()
+        {
+            var server = new app_server_interface();
+            server.add_domain(new domain("CORP", "corp.local", "dc01.corp.local", User, "Passw0rd!"));
+            string err_msg = "";
+            server.save_current_state(ref err_msg);
+            server.save_current_state(ref err_msg);
+            Assert.Equal("Passw0rd!", server.get_domain("CORP").get_password());
+            Assert.Equal("Passw0rd!", new app_server_interface().get_saved_domains(ref err_msg)[0].get_password());
         }
     
+        /// <summary>Clicks the box of the computer in the dialog's list (all_computers or selected_computers).</summary>
+        private static void ClickBox(add_computers_form f, string list, string name)
+        {
+            var grid = (DataGridView)Field(f, list);
+            int row = grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[1].Value == name).Index;
+            Call(f, list + "_CellMouseUp", grid, new DataGridViewCellMouseEventArgs(0, row, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+        }
+
+        /// <summary>True once the dialog has loaded the domain's computers.</summary>
+        private static bool Loaded(add_computers_form f)
+        {
+            return ((System.Data.DataTable)Field(f, "all_computers_list")).Rows.Count >= 3 && ((ComboBox)Field(f, "domain_list_combobox")).Enabled;
+        }
+
         /// <summary>Waits in the add computers dialog for the domain's computers, ticks these and unticks the last, then clicks the button if it can be reached.</summary>
         private static void ChooseComputers(string button, params string[] ticks)
         {
-            Answer<add_computers_form>(f => ((System.Data.DataTable)Field(f, "all_computers_list")).Rows.Count >= 3, f =>
+            Answer<add_computers_form>(Loaded, f =>
             {
-                var grid = (DataGridView)Field(f, "all_computers");
                 foreach (string name in ticks.Concat(new[] { ticks.Last() }))
-                {
-                    int row = grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[1].Value == name).Index;
-                    Call(f, "all_computers_CellMouseUp", grid, new DataGridViewCellMouseEventArgs(0, row, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
-                }
+                    ClickBox(f, "all_computers", name);
                 // A user reaches the button only where it lies inside the dialog.
                 var control = (Control)Field(f, button.Replace("_Click", ""));
                 if (f.ClientRectangle.Contains(f.RectangleToClient(control.RectangleToScreen(control.ClientRectangle))))
@@ -168,6 +211,52 @@ namespace Tests
 
             var restarted = new main_form();
             Assert.Equal(new[] { "PC01|Yet to deploy", "PC02|Yet to deploy" }, Rows(restarted));
+        }
+
+        [Fact]
+        public void SelectedListKeepsCountAcrossDomainChangesUntickingAndSearch()
+        {
+            var window = new main_form();
+            window.Show();
+            AddDomain(window, "Passw0rd!");
+            Exception failure = null;
+            Answer<add_computers_form>(Loaded, f =>
+            {
+                ClickBox(f, "all_computers", "PC01");
+                var domains = (ComboBox)Field(f, "domain_list_combobox");
+                domains.SelectedIndex = 0;
+                domains.SelectedIndex = 1;
+                Answer<add_computers_form>(Loaded, g =>
+                {
+                    try
+                    {
+                        var selectedHeader = (CheckBox)Field(g, "selected_computers_checkbox");
+                        var allHeader = (CheckBox)Field(g, "checkbox_header");
+                        ClickBox(g, "all_computers", "PC01");
+                        ClickBox(g, "all_computers", "PC02");
+                        ClickBox(g, "selected_computers", "PC01");
+                        Assert.Equal(CheckState.Indeterminate, selectedHeader.CheckState);
+                        ClickBox(g, "all_computers", "PC01");
+                        Assert.Equal(CheckState.Checked, selectedHeader.CheckState);
+
+                        // Both headers act on the rows a search shows.
+                        allHeader.Checked = true;
+                        ((TextBox)Field(g, "selected_search_textbox")).Text = "PC03";
+                        selectedHeader.Checked = false;
+                        var selected = (System.Data.DataTable)Field(g, "selected_computers_list");
+                        Assert.Equal(new[] { "PC01|True", "PC02|True", "PC03|False" }, selected.Rows.Cast<System.Data.DataRow>().Select(r => r["computer"] + "|" + r["checkbox"]).OrderBy(r => r));
+                        allHeader.Checked = false;
+                        Assert.Equal(0, selected.Rows.Count);
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
+                    g.Close();
+                });
+            });
+            Call(window, "add_computers_clicked", window, EventArgs.Empty);
+            Assert.Null(failure);
         }
 
         [Fact]

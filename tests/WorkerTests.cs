@@ -107,6 +107,7 @@ namespace Tests
                 JObject bad = Posted(device + "-bad", 1)[0];
                 Assert.False((bool)bad["is_success"]);
                 Assert.Equal("credential validation failed", (string)bad["error_message"]);
+                Assert.Equal((int)EnumDictionary.ErrorCode.CredentialValidationFailure, (int)bad["error_code"]);
                 JObject list = Posted(device + "-list", 1)[0];
                 Assert.True((bool)list["is_success"]);
                 Assert.Equal(list["computers"].Count(), (int)list["computers_count"]);
@@ -132,7 +133,7 @@ namespace Tests
                 {
                     ["command_data"] = CommandData("Passw0rd!"),
                     ["som_data"] = new JObject { ["domain_id"] = "domain-1" },
-                    ["computers"] = new JArray(new JObject { ["name"] = "PC01", ["guid"] = "g1" }, new JObject { ["name"] = "PC02", ["guid"] = "g2" })
+                    ["computers"] = new JArray(new JObject { ["name"] = "PC01", ["guid"] = "{g1}" }, new JObject { ["name"] = "PC02", ["guid"] = "g2" })
                 }),
                 ["installation_arguments"] = new JObject { ["product_id"] = 7, ["download_url"] = "/installer/AssistURSInstaller.zip" },
                 ["command_api_data"] = ApiData(device)
@@ -143,14 +144,14 @@ namespace Tests
             {
                 Assert.Equal("ADUtilized accepted", parent.Send("DO_DEPLOYMENT", batch));
                 List<JObject> results = Posted(device, 2);
-                Assert.Equal(new[] { "g1", "g2" }, results.Select(r => (string)r["guid"]).OrderBy(g => g));
+                Assert.Equal(new[] { "g2", "{g1}" }, results.Select(r => (string)r["guid"]).OrderBy(g => g, StringComparer.Ordinal));
                 Assert.All(results, r => Assert.Equal((int)EnumDictionary.ErrorCode.AssistDistributionAgentDeploymentSuccess, (int)r["error_code"]));
             }
             Assert.True(File.Exists(Path.Combine(BaseDir, "AssistURSInstaller", "VelraVex.exe")));
             Assert.True(File.Exists("/PC01/ADMIN$/EvdezaAssistAgent.iss"));
             string commands = File.ReadAllText(Path.Combine(BaseDir, "AssistURSInstaller", "agent-commands.log"));
             Assert.Contains(@"\PC02 -u CORP\cn=Administrator", commands);
-            Assert.Contains("-guid g1 -wsn " + WebServer + " -productID", commands);
+            Assert.Contains("-guid {g1} -wsn " + WebServer + " -productID", commands);
             using (var log = new FileStream(httpLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 log.Seek(httpLogStart, SeekOrigin.Begin);

@@ -67,7 +67,7 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public class ComputerPrincipal
+    public class ComputerPrincipal : IDisposable
     {
         public string Name { get; private set; }
         public string DistinguishedName { get; private set; }
@@ -82,6 +82,10 @@ namespace System.DirectoryServices.AccountManagement
                     return null;
                 return new ComputerPrincipal { Name = identityValue, DistinguishedName = result.Properties["distinguishedName"][0].ToString() };
             }
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

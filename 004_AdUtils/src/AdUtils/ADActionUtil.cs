@@ -218,7 +218,7 @@ namespace AdUtils
 
                 // Flags 9 is ConnectUpdateProfile | ConnectInteractive, 0x1 | 0x8. dwType 1
                 // requests a disk resource.
-                int result = WNetAddConnection2(ref netResource, processDetails.password, "WORKGROUP" + @"\\" + processDetails.username, 9);
+                int result = WNetAddConnection2(ref netResource, processDetails.password, "WORKGROUP" + @"\" + processDetails.username, 9);
 
                 // Clean up
                 WNetCancelConnection2(@"\\" + processDetails.remote_pc_name + "\\ADMIN$", 1, true);
@@ -282,29 +282,31 @@ namespace AdUtils
                         searcher.PropertiesToLoad.Add("OperatingSystem");
 
                         // Retrieve and display each computer
-                        SearchResultCollection results = searcher.FindAll();
-                        Logger.Log.Info("List of domain computers with their GUIDs:");
-                        foreach (SearchResult result in results)
+                        using (SearchResultCollection results = searcher.FindAll())
                         {
-                            // A missing attribute gets placeholder text instead of null, so every
-                            // entry has all three fields.
-                            string machine_name_fetch = result.Properties["name"].Count > 0 ? result.Properties["name"][0].ToString() : "Unknown Computer Name";
-                            string machine_os = result.Properties["OperatingSystem"].Count > 0 ? result.Properties["OperatingSystem"][0].ToString() : "Unknown machine Os";
-                            // objectGUID arrives as raw bytes.
-                            string machine_GUID = result.Properties["objectGUID"].Count > 0 ?ConvertGuidToString((byte[])result.Properties["objectGUID"][0]) : "Unknown machine GUID";
-
-                            Logger.Log.Info($"Name: {machine_name_fetch}, GUID: {machine_GUID}");
-
-                            machine_name_fetch = machine_name_fetch != null ? machine_name_fetch : "";
-                            machine_os = machine_os != null ? machine_os : "";
-                            machine_GUID = machine_GUID != null ? machine_GUID : "";
-
-                            list.Add(new JsonHandler.DomainDeviceDetail
+                            Logger.Log.Info("List of domain computers with their GUIDs:");
+                            foreach (SearchResult result in results)
                             {
-                                machine_name = machine_name_fetch,
-                                machine_GUID = machine_GUID,
-                                machine_OS = machine_os
-                            });
+                                // A missing attribute gets placeholder text instead of null, so every
+                                // entry has all three fields.
+                                string machine_name_fetch = result.Properties["name"].Count > 0 ? result.Properties["name"][0].ToString() : "Unknown Computer Name";
+                                string machine_os = result.Properties["OperatingSystem"].Count > 0 ? result.Properties["OperatingSystem"][0].ToString() : "Unknown machine Os";
+                                // objectGUID arrives as raw bytes.
+                                string machine_GUID = result.Properties["objectGUID"].Count > 0 ?ConvertGuidToString((byte[])result.Properties["objectGUID"][0]) : "Unknown machine GUID";
+
+                                Logger.Log.Info($"Name: {machine_name_fetch}, GUID: {machine_GUID}");
+
+                                machine_name_fetch = machine_name_fetch != null ? machine_name_fetch : "";
+                                machine_os = machine_os != null ? machine_os : "";
+                                machine_GUID = machine_GUID != null ? machine_GUID : "";
+
+                                list.Add(new JsonHandler.DomainDeviceDetail
+                                {
+                                    machine_name = machine_name_fetch,
+                                    machine_GUID = machine_GUID,
+                                    machine_OS = machine_os
+                                });
+                            }
                         }
                     }
                     // Also true when the search found no computers.
@@ -433,7 +435,8 @@ namespace AdUtils
             try
             {
                 // Get the upnSuffix property from the domain's DN entry
-                using (DirectorySearcher searcher = new DirectorySearcher(new DirectoryEntry($"LDAP://{domain.Name}")))
+                using (DirectoryEntry root = new DirectoryEntry($"LDAP://{domain.Name}"))
+                using (DirectorySearcher searcher = new DirectorySearcher(root))
                 {
                     searcher.Filter = "(objectClass=domainDNS)";
                     searcher.PropertiesToLoad.Add("dnsHostName");
@@ -571,7 +574,7 @@ namespace AdUtils
                         // "\\PC01\ADMIN$\ZA_Access.exe" -qn -s
                         // -f1"\\PC01\ADMIN$\EvdezaAssistAgent.iss". Extra arguments go between
                         // the quoted path and -qn.
-                        inParams["CommandLine"] = string.Format(@"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" " + processDetails.parameterized_installation_args + @" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""");
+                        inParams["CommandLine"] = @"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" " + processDetails.parameterized_installation_args + @" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""";
                     }
                     else
                     {
@@ -665,7 +668,7 @@ namespace AdUtils
                 string innerCommand = "";
                 if (processDetails.parameterized_installation_args != "")
                 {
-                    innerCommand = string.Format(@"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" " + processDetails.parameterized_installation_args + @" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""");
+                    innerCommand = @"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" " + processDetails.parameterized_installation_args + @" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""";
                 }
                 else
                 {
@@ -759,8 +762,8 @@ namespace AdUtils
             try
             {
                 using (var context = new PrincipalContext(ContextType.Domain, domainName))
+                using (ComputerPrincipal computer = ComputerPrincipal.FindByIdentity(context, machineName))
                 {
-                    ComputerPrincipal computer = ComputerPrincipal.FindByIdentity(context, machineName);
                     if (computer != null)
                     {
                         string distinguishedName = computer.DistinguishedName;
@@ -898,7 +901,7 @@ namespace AdUtils
         private void WriteFormattedLog(LogLevel level, string text)
         {
             var cur_time1 = DateTime.Now.ToString(DateTimeFormat);
-            var cur_time2 = DateTime.Now.ToString("hh:mm:ss:ffff");
+            var cur_time2 = DateTime.Now.ToString("HH:mm:ss:ffff");
             var pid = Process.GetCurrentProcess().Id.ToString();
 
             string pretext;

@@ -232,6 +232,7 @@ namespace AdUtils
             responseJson.som_action_id = somData.som_action_id;
             responseJson.domain_id = somData.domain_id;
             responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false;
+            responseJson.error_code = (int)errorCode;
             responseJson.domain_guid = "";
 
             if (customErrorMessage == "")
@@ -260,6 +261,7 @@ namespace AdUtils
             responseJson.domain_name = somData.domain_name ?? "";
             responseJson.computers_count = somData.computers_count;
             responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false;
+            responseJson.error_code = (int)errorCode;
             responseJson.domain_guid = somData.domain_guid ?? "";
             responseJson.computers = somData.computers;
 

@@ -40,7 +40,8 @@ namespace UnattendedMassDeploymentTool
 
         private void actions_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawLine(new Pen(Color.Gainsboro), new Point(Width/2, 0), new Point(Width/2, Height));
+            using (Pen divider = new Pen(Color.Gainsboro))
+                e.Graphics.DrawLine(divider, new Point(Width/2, 0), new Point(Width/2, Height));
         }
 
         private void actions_Resize(object sender, EventArgs e)

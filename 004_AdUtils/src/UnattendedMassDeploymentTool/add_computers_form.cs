@@ -439,6 +439,7 @@ namespace UnattendedMassDeploymentTool
             selected_computers_list.Clear();
             all_computers_count = 0;
             selected_computers_count = 0;
+            confirmed_computers = 0;
             // The manual entry box stays disabled until after_loading_computers enables it.
             manual_comp_add_txt.Enabled = false;
             manual_comp_add_txt.Text = Resource.manual_comp_txt;
@@ -597,14 +598,17 @@ namespace UnattendedMassDeploymentTool
                     else if (all_computers.Rows[i].Cells[0].Value.ToString() == "True")
                     {
                         all_computers.Rows[i].Cells[0].Value = false;
-                        for (int j = 0; j < selected_computers_count; j++)
+                        // The selected list is searched in its table, which a search filter
+                        // does not shorten.
+                        for (int j = 0; j < selected_computers_list.Rows.Count; j++)
                         {
-                            DataGridViewRow selected_r = selected_computers.Rows[j];
-                            if (selected_r.Cells[1].Value.ToString() == r.Cells[1].Value.ToString())
+                            DataRow selected_r = selected_computers_list.Rows[j];
+                            if (selected_r["computer"].ToString() == r.Cells[1].Value.ToString())
                             {
                                 selected_computers_count--;
-                                confirmed_computers--;
-                                selected_computers.Rows.Remove(selected_r);
+                                if (selected_r["checkbox"].ToString() == "True")
+                                    confirmed_computers--;
+                                selected_r.Delete();
                                 break;
                             }
                         }
@@ -1027,16 +1031,19 @@ namespace UnattendedMassDeploymentTool
         {
             if (selected_computers_count > 0)
             {
-                for (int i = 0; i < selected_computers_count; i++)
+                // Only the rows the search filter shows are in the grid; each is changed in its
+                // own table row.
+                for (int i = 0; i < selected_computers.Rows.Count; i++)
                 {
                     if (selected_computers.Rows[i].Visible == true)
                     {
+                        DataRow selected_row = ((DataRowView)selected_computers.Rows[i].DataBoundItem).Row;
                         // Values are compared as "True"/"False" strings. Only rows whose box
                         // actually changes move confirmed_computers, so re-applying the same state
                         // keeps the count.
-                        if (selected_computers_list.Rows[i]["checkbox"].ToString() != selected_computers_checkbox.Checked.ToString())
+                        if (selected_row["checkbox"].ToString() != selected_computers_checkbox.Checked.ToString())
                         {
-                            selected_computers_list.Rows[i]["checkbox"] = selected_computers_checkbox.Checked;
+                            selected_row["checkbox"] = selected_computers_checkbox.Checked;
                             if (selected_computers_checkbox.Checked == true)
                             {
                                 confirmed_computers++;
@@ -1095,7 +1102,9 @@ namespace UnattendedMassDeploymentTool
                         if (selected_row["computer"].ToString() == all_computers.Rows[e.RowIndex].Cells[1].Value.ToString())
                         {
                             selected_computers_count--;
-                            confirmed_computers--;
+                            // A row unticked in the selected list is no longer counted as confirmed.
+                            if (selected_row["checkbox"].ToString() == "True")
+                                confirmed_computers--;
                             // Rows added with Rows.Add are in the Added state, so Delete removes
                             // them from Rows at once and later indices shift down. The break stops
                             // the loop before it reads a shifted index.

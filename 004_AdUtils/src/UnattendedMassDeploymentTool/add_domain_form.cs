@@ -42,9 +42,9 @@ namespace UnattendedMassDeploymentTool
 
         public add_domain_form()
         {
-            CenterToScreen();
-
             InitializeComponent();
+
+            CenterToScreen();
 
             domain_validator = new BackgroundWorker();
             domain_validator.DoWork += new DoWorkEventHandler(validate_domain);
@@ -115,9 +115,11 @@ namespace UnattendedMassDeploymentTool
         {
             // Draws a 1px grey frame and a separator at y=32, just below the titlebar panel (top
             // 1, height 30).
-            Pen p = new Pen(Color.FromArgb(192, 192, 192));
-            e.Graphics.DrawRectangle(p, 0, 0, this.Width - 1, this.Height - 1);
-            e.Graphics.DrawLine(p, 0, 32, this.Width - 1, 32);
+            using (Pen p = new Pen(Color.FromArgb(192, 192, 192)))
+            {
+                e.Graphics.DrawRectangle(p, 0, 0, this.Width - 1, this.Height - 1);
+                e.Graphics.DrawLine(p, 0, 32, this.Width - 1, 32);
+            }
         }
 
 
@@ -172,11 +174,15 @@ namespace UnattendedMassDeploymentTool
             try
             {
                 InputJsonTemplate json_obj = new InputJsonTemplate();
-                json_obj.command_data.domain_controller_name = domain_controller_name_txt.Text.ToString();
-                json_obj.command_data.domain_net_bios_name = domain_name_txt.Text.ToString();
-                json_obj.command_data.username = username_txt.Text;
-                json_obj.command_data.password = password_txt.Text;
-                json_obj.command_data.FQDN = Domain_FQDN_txt.Text;
+                // The fields belong to the UI thread, so they are read there.
+                Invoke((MethodInvoker)delegate
+                {
+                    json_obj.command_data.domain_controller_name = domain_controller_name_txt.Text.ToString();
+                    json_obj.command_data.domain_net_bios_name = domain_name_txt.Text.ToString();
+                    json_obj.command_data.username = username_txt.Text;
+                    json_obj.command_data.password = password_txt.Text;
+                    json_obj.command_data.FQDN = Domain_FQDN_txt.Text;
+                });
 
                 credential_validation_json_response_template json_obj1 = AdUtils.DllGateInterOp.CredentialAuthentication(json_obj.command_data, json_obj.som_data);
                 ui_handle.Result = json_obj1;
@@ -188,13 +194,17 @@ namespace UnattendedMassDeploymentTool
                 // empty response.
                 Program.Logger.Log.Info("---------------------------------------" + ex.Message + "-----------------------------------------------------------");
             }
+            // A dialog closed meanwhile wants no result.
+            ui_handle.Cancel = domain_validator.CancellationPending;
         }
         /// <summary>
         /// Runs on the UI thread after the worker finishes. Setting DialogResult on the modal form
-        /// closes it, on success and on failure alike.
+        /// closes it, on success and on failure alike; after the close button nothing is done.
         /// </summary>
         private void set_dialogresult(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Cancelled)
+                return;
             loading_gif.Visible = false;
 
             credential_validation_json_response_template output_json = (credential_validation_json_response_template)e.Result;

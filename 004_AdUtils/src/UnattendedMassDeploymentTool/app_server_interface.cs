@@ -64,6 +64,9 @@ namespace UnattendedMassDeploymentTool
 
                     if (all_domains == null)
                     {
+                        // An empty file holds no domains, like a missing one.
+                        all_domains = new List<domain>();
+                        err_msg = "success";
                         return null;
                     }
                     else
@@ -124,6 +127,8 @@ namespace UnattendedMassDeploymentTool
 
                     if (all_computers == null)
                     {
+                        all_computers = new List<computer>();
+                        err_msg = "success";
                         return null;
                     }
 
@@ -150,11 +155,13 @@ namespace UnattendedMassDeploymentTool
                 string computers_json_string;
 
                 //domains
+                // The file gets copies with the passwords encrypted; the domains in memory keep theirs.
+                List<domain> stored_domains = new List<domain>();
                 for (int i = 0; i < all_domains.Count; i++)
                 {
-                    all_domains[i].set_password(crypto_handler.EncryptString(crypto_handler.ToSecureString(all_domains[i].get_password())));
+                    stored_domains.Add(new domain(all_domains[i].get_domain_name(), all_domains[i].get_domain_FQDN(), all_domains[i].get_domain_controller_name(), all_domains[i].get_username(), crypto_handler.EncryptString(crypto_handler.ToSecureString(all_domains[i].get_password()))));
                 }
-                domains_json_string = JsonConvert.SerializeObject(all_domains, Formatting.Indented);
+                domains_json_string = JsonConvert.SerializeObject(stored_domains, Formatting.Indented);
                 if (!File.Exists(domains_filename))
                 {
                     inscribe_permission = true;

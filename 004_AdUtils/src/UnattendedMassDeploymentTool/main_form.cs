@@ -86,8 +86,7 @@ namespace UnattendedMassDeploymentTool
         }
 
         /// <summary>
-        /// Writes domains.json and computers.json. Saving encrypts the passwords in memory, so the
-        /// domains are read back to have them in plain text again.
+        /// Writes domains.json and computers.json, then shows them as read back.
         /// </summary>
         private void save_state()
         {
@@ -139,7 +138,7 @@ namespace UnattendedMassDeploymentTool
                 save_state();
                 if (result == DialogResult.Yes && !deployer.IsBusy)
                 {
-                    // Saving encrypted the passwords of the domains it held, so the reloaded domain is used.
+                    // save_state read the domains back, so the domain is taken from there.
                     domain d = appserver.get_domain(form.get_current_domain().get_domain_name());
                     status_label.Text = "Deploying...";
                     deployer.RunWorkerAsync(new KeyValuePair<domain, List<computer>>(d, new List<computer>(form.install_computers)));
