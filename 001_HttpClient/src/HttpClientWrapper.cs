@@ -229,8 +229,7 @@ namespace Http_Client
 
         private string GetContentType(string filenameWithExtension)
         {
-            string MimeType = MimeMapping.GetMimeMapping(filenameWithExtension);
-            return MimeType;
+            return MimeMapping.GetMimeMapping(filenameWithExtension);
         }
 
         private TimeSpan GetDelayTime(int statusCode)
@@ -288,13 +287,13 @@ namespace Http_Client
                         // Disposing the response here releases the connection once the body has
                         // been read as a string.
                         using (response)
-                        using (var RedirectURL = response.Content.ReadAsStringAsync())
+                        using (var readBodyTask = response.Content.ReadAsStringAsync())
                         {
                             
 
                             // Just need to ensure it is fully read before trying to close
                             // Reading just the Headers is not enough
-                            Httpresult.response = await RedirectURL;
+                            Httpresult.response = await readBodyTask;
                             Httpresult.statusCode = (int)response.StatusCode;
                            
                             logger?.Info(string.Format("{0} Request Send : Status Code : {1} \n Response : {2}",
@@ -356,9 +355,9 @@ namespace Http_Client
                             response = await httpClient.PostAsync(urlAdd, new StringContent(content, Encoding.UTF8, PostMediaType)).ConfigureAwait(false);
                         }
 
-                        using (var RedirectURL = response.Content.ReadAsStringAsync())
+                        using (var readBodyTask = response.Content.ReadAsStringAsync())
                         {
-                            Httpresult.response = await RedirectURL;
+                            Httpresult.response = await readBodyTask;
                             Httpresult.statusCode = (int)response.StatusCode;
 
                             logger?.Info(string.Format("{0} Request Send : Status Code : {1} \n Response : {2}",
