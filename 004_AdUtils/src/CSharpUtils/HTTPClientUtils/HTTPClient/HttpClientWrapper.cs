@@ -169,7 +169,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                         {
                             await fileStream.WriteAsync(buffer, 0, bytesRead);
                             totalBytesRead += bytesRead;
-                            progressPercentage = ((double)totalBytesRead / (double)totalDownloadSize.Value) * 100;
+                            progressPercentage = ((double)totalBytesRead / totalDownloadSize.Value) * 100;
 
                             // The callback fires whenever the truncated percentage is a multiple
                             // of 10, checked after each read of up to 8192 bytes. For a
@@ -193,7 +193,6 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
 
         }
 
-        // NEW HELPER METHODS TO SUPPORT CONTENT-DISPOSITION
         private string GetContentType(string filenameWithExtension)
         {
             return MimeMapping.GetMimeMapping(filenameWithExtension);
@@ -441,8 +440,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                                     // The status is recorded whatever its value. Non-success codes
                                     // are not turned into exceptions here, so the callers' retry
                                     // loops see them.
-                                    string responseStr = (string)(await response);
-                                    httpResponseObj.response = responseStr;
+                                    httpResponseObj.response = await response;
                                     httpResponseObj.statusCode = (int)reqResponse.StatusCode;
                                 }
                                 finally
@@ -529,8 +527,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                                 // and the exception reaches the caller's catch.
                                 using (StreamContent fileContent = new StreamContent(File.OpenRead(content)))
                                 {
-                                    var readAsStreamTask = fileContent.ReadAsByteArrayAsync();
-                                    var fileData = await readAsStreamTask.ConfigureAwait(false);
+                                    var fileData = await fileContent.ReadAsByteArrayAsync().ConfigureAwait(false);
                                     using (var sendFileData = new ByteArrayContent(fileData))
                                     {
                                         string filecontentType = GetContentType(Path.GetFileName(content));
@@ -546,8 +543,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                             var response = reqResponse.Content.ReadAsStringAsync();
                             try
                             {
-                                string responseStr = (string)(await response);
-                                httpResponseObj.response = responseStr;
+                                httpResponseObj.response = await response;
                                 httpResponseObj.statusCode = (int)reqResponse.StatusCode;
                             }
                             finally
@@ -652,7 +648,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
             try
             {
                 int attempt = 0;
-                TimeSpan initialDelay = TimeSpan.FromSeconds(0);
+                TimeSpan delayTime = TimeSpan.FromSeconds(0);
 
                 // The loop is do-while, so at least one request is always sent. With
                 // HttpreqMaxRetries at 5 and only 503 responses, five requests are sent.
@@ -660,9 +656,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                 {
                     using (var task = SendRequestTask(url))
                     {
-                        HttpResponse tempRes = default(HttpResponse);
-
-                        tempRes = task.GetAwaiter().GetResult();
+                        HttpResponse tempRes = task.GetAwaiter().GetResult();
 
                         // A zero status means SendRequestTask recorded no response. The ref values
                         // then keep what they already held, and the retry test below runs on that
@@ -684,17 +678,17 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
                     // by a 503 sleeps 1 s and then 6 s.
                     if (statusCode == 429)
                     {
-                        initialDelay = GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime = GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
                     else
                     {
-                        initialDelay += GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime += GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
 
                     attempt++;
-                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, initialDelay), nameof(SendRequestForGet));
+                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, delayTime), nameof(SendRequestForGet));
 
                 }
                 while (statusCode != (int)System.Net.HttpStatusCode.OK && attempt < HttpreqMaxRetries);
@@ -723,15 +717,13 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
             try
             {
                 int attempt = 0;
-                TimeSpan initialDelay = TimeSpan.FromSeconds(0);
+                TimeSpan delayTime = TimeSpan.FromSeconds(0);
 
                 do
                 {
                     using (var task = SendRequestTask(urlAdd, HTTP_METHODS.HTTP_POST, content, post_type))
                     {
-                        HttpResponse tempRes = default(HttpResponse);
-
-                        tempRes = task.GetAwaiter().GetResult();
+                        HttpResponse tempRes = task.GetAwaiter().GetResult();
 
                         if (tempRes.statusCode != 0)
                         {
@@ -747,17 +739,17 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
 
                     if (statusCode == 429)
                     {
-                        initialDelay = GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime = GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
                     else
                     {
-                        initialDelay += GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime += GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
 
                     attempt++;
-                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, initialDelay), nameof(SendRequestForPost));
+                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, delayTime), nameof(SendRequestForPost));
                 }
                 while (statusCode != (int)System.Net.HttpStatusCode.OK && attempt < HttpreqMaxRetries);
             }
@@ -785,15 +777,13 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
             try
             {
                 int attempt = 0;
-                TimeSpan initialDelay = TimeSpan.FromSeconds(0);
+                TimeSpan delayTime = TimeSpan.FromSeconds(0);
 
                 do
                 {
                     using (var task = SendRequestTask(urlAdd, HTTP_METHODS.HTTP_PUT, content, post_type))
                     {
-                        HttpResponse tempRes = default(HttpResponse);
-
-                        tempRes = task.GetAwaiter().GetResult();
+                        HttpResponse tempRes = task.GetAwaiter().GetResult();
 
                         if (tempRes.statusCode != 0)
                         {
@@ -809,17 +799,17 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
 
                     if (statusCode == 429)
                     {
-                        initialDelay = GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime = GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
                     else
                     {
-                        initialDelay += GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime += GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
 
                     attempt++;
-                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, initialDelay), nameof(SendRequestForPut));
+                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, delayTime), nameof(SendRequestForPut));
                 }
                 while (statusCode != (int)System.Net.HttpStatusCode.OK && attempt < HttpreqMaxRetries);
 
@@ -846,15 +836,13 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
             try
             {
                 int attempt = 0;
-                TimeSpan initialDelay = TimeSpan.FromSeconds(0);
+                TimeSpan delayTime = TimeSpan.FromSeconds(0);
 
                 do
                 {
                     using (var task = SendRequestTask(url, HTTP_METHODS.HTTP_DELETE))
                     {
-                        HttpResponse tempRes = default(HttpResponse);
-
-                        tempRes = task.GetAwaiter().GetResult();
+                        HttpResponse tempRes = task.GetAwaiter().GetResult();
 
                         if (tempRes.statusCode != 0)
                         {
@@ -871,17 +859,17 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
 
                     if (statusCode == 429)
                     {
-                        initialDelay = GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime = GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
                     else
                     {
-                        initialDelay += GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime += GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
 
                     attempt++;
-                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, initialDelay), nameof(SendRequestForDelete));
+                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, delayTime), nameof(SendRequestForDelete));
                 }
                 while (statusCode != (int)System.Net.HttpStatusCode.OK && attempt < HttpreqMaxRetries);
 
@@ -904,7 +892,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
             try
             {
                 int attempt = 0;
-                TimeSpan initialDelay = TimeSpan.FromSeconds(0);
+                TimeSpan delayTime = TimeSpan.FromSeconds(0);
 
                 do
                 {
@@ -926,9 +914,7 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
 
                     using (var task = SendRequestTask(url, HTTP_METHODS.DOWNLOAD, "", POST_TYPE.URL_ENCODED, DestinationFileFullPath))
                     {
-                        HttpResponse tempRes = default(HttpResponse);
-
-                        tempRes = task.GetAwaiter().GetResult();
+                        HttpResponse tempRes = task.GetAwaiter().GetResult();
 
                         if (tempRes.statusCode != 0)
                         {
@@ -949,19 +935,19 @@ namespace CSharpUtils.HTTPClientUtils.HTTPClient
 
                     if (statusCode == 429)
                     {
-                        initialDelay = GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime = GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
                     else
                     {
-                        initialDelay += GetDelayTime(statusCode);
-                        System.Threading.Thread.Sleep(initialDelay);
+                        delayTime += GetDelayTime(statusCode);
+                        System.Threading.Thread.Sleep(delayTime);
                     }
 
                     // Downloads are limited by DownloadMaxRetries, 2 by default, so at most two
                     // requests are sent unless setRetryCount changes it.
                     attempt++;
-                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, initialDelay), nameof(DownloadFile));
+                    Logger.Logger.Instance?.Info(string.Format("Retry Attempt  : {0} | Waiting for {1} seconds..", attempt, delayTime), nameof(DownloadFile));
                 }
                 while (statusCode != (int)System.Net.HttpStatusCode.OK && attempt < DownloadMaxRetries);
             }
