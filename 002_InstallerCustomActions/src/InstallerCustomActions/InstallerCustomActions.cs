@@ -64,7 +64,7 @@ namespace InstallerCustomActions
 
             log?.Info($"Install started. InstallForAllUsers = {_installForAllUsers}");
 
-            if (CheckIfQuicksupportIsNotInstalledAndProceed())
+            if (CheckIfQuicksupportIsAlreadyInstalled())
             {
                 log?.Info("Installation aborted: QuickSupport is already installed");
                 throw new InstallException("Evdeza Assist QuickSupport is already installed. Please uninstall the existing installation before proceeding.");
@@ -291,8 +291,8 @@ namespace InstallerCustomActions
                 }
                 else
                 {
-                    string seventy = Utils.GetCurrentSID(log) + @"\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
-                    desktopPath = CRegUtils.RegReadKey(HKMODE.HKCU, seventy, "Desktop", log);
+                    string shellFoldersPath = Utils.GetCurrentSID(log) + @"\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
+                    desktopPath = CRegUtils.RegReadKey(HKMODE.HKCU, shellFoldersPath, "Desktop", log);
                     if (string.IsNullOrEmpty(desktopPath))
                         desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
 
@@ -322,7 +322,7 @@ namespace InstallerCustomActions
             try
             {
                 string taskDescription = "Task to update QuickSupport application";
-                string lcArg = "--update";
+                string arguments = "--update";
 
                 log?.Debug($"Creating scheduler task. Mode: {(_installForAllUsers ? "Admin" : "Standard User")}");
 
@@ -333,7 +333,7 @@ namespace InstallerCustomActions
                         Globals.QUICKSUPPORT_SCHEDULER_NAME,
                         taskDescription,
                         exePath,
-                        lcArg,
+                        arguments,
                         TaskLogonType.ServiceAccount,
                         log
                     );
@@ -345,7 +345,7 @@ namespace InstallerCustomActions
                         Globals.QUICKSUPPORT_SCHEDULER_NAME,
                         taskDescription,
                         exePath,
-                        lcArg,
+                        arguments,
                         TaskLogonType.InteractiveToken,
                         log
                     );
@@ -374,7 +374,7 @@ namespace InstallerCustomActions
             registryKey.SetValue(registryValueName, converted, RegistryValueKind.String);
         }
 
-        public bool CheckIfQuicksupportIsNotInstalledAndProceed()
+        public bool CheckIfQuicksupportIsAlreadyInstalled()
         {
             bool isQuicksuppportIsAlreadyInstalled = false;
             try
@@ -397,7 +397,7 @@ namespace InstallerCustomActions
             }
             catch (Exception ex)
             {
-                log?.Fatal($"Exception in CheckIfQuicksupportIsNotInstalledAndProceed msg:{ex.Message} - exc:{ex.ToString()} - inn_exc:{(ex.InnerException != null ? ex.InnerException.ToString() : "NULL")}");
+                log?.Fatal($"Exception in CheckIfQuicksupportIsAlreadyInstalled msg:{ex.Message} - exc:{ex.ToString()} - inn_exc:{(ex.InnerException != null ? ex.InnerException.ToString() : "NULL")}");
             }
             return isQuicksuppportIsAlreadyInstalled;
         }
