@@ -49,8 +49,7 @@ namespace VPrinter.MonitorService
             }
 
             var logPath = Path.Combine(dataDir, "log", "VPrinterService.log");
-            // 5242880 is 5 * 1024 * 1024, i.e. 5 MiB.
-            _log = new FileLogger(logPath, EventLog, 5242880L);
+            _log = new FileLogger(logPath, EventLog, 5L * 1024 * 1024);
             _log.Info("==== RemoteAccessVirtualPrinter starting ====");
             _log.Info("Data dir: " + dataDir);
             _log.Info("Log file: " + logPath);
