@@ -99,8 +99,7 @@ public class ConfDetailExtractor
         // Iterate over each line
         foreach (string line in lines)
         {
-            int dataStartIndex = 0;
-            dataStartIndex = line.IndexOf(':');
+            int dataStartIndex = line.IndexOf(':');
 
             // Value is everything after the first colon. A line without a colon gives IndexOf -1,
             // so Skip(0) keeps the whole line. Later lines with the same key overwrite earlier

@@ -73,11 +73,11 @@ namespace AdUtils
                     Password = processDetails.password,
                 };
 
-                var mangementScope = new ManagementScope(serverString, connectionOptions);
+                var managementScope = new ManagementScope(serverString, connectionOptions);
 
                 try
                 {
-                    mangementScope.Connect();
+                    managementScope.Connect();
                     Logger.Log.Info("Connection successful.");
                     return true;
                 }
@@ -216,12 +216,11 @@ namespace AdUtils
                     lpProvider = null
                 };
 
-                // Flags 9 is ConnectUpdateProfile | ConnectInteractive, 0x1 | 0x8. dwType 1
-                // requests a disk resource.
-                int result = WNetAddConnection2(ref netResource, processDetails.password, "WORKGROUP" + @"\" + processDetails.username, 9);
+                // dwType 1 requests a disk resource.
+                int result = WNetAddConnection2(ref netResource, processDetails.password, "WORKGROUP" + @"\" + processDetails.username, ConnectUpdateProfile | ConnectInteractive);
 
                 // Clean up
-                WNetCancelConnection2(@"\\" + processDetails.remote_pc_name + "\\ADMIN$", 1, true);
+                WNetCancelConnection2(@"\\" + processDetails.remote_pc_name + "\\ADMIN$", ConnectUpdateProfile, true);
 
                 // Only NoError counts as valid. The other listed codes just get their own log
                 // text.
@@ -470,7 +469,7 @@ namespace AdUtils
                 {
                     // Retrieve the GUID of the PDC
                     Guid pdcGuid = new Guid((byte[])entry.Properties["objectGUID"].Value);
-                    return pdcGuid.ToString();;
+                    return pdcGuid.ToString();
                 }
             }
             catch (Exception ex)
@@ -496,7 +495,7 @@ namespace AdUtils
 
                 // Add connection with credentials
                 Logger.Log.Info($"sourceFilePath: {sourceFilePath}");
-                int result = WNetAddConnection2(ref netResource, processDetails.password, processDetails.domain_net_bios_name + @"\" + processDetails.username, 1);
+                int result = WNetAddConnection2(ref netResource, processDetails.password, processDetails.domain_net_bios_name + @"\" + processDetails.username, ConnectUpdateProfile);
 
                 if (result != NoError)
                 {
@@ -525,7 +524,7 @@ namespace AdUtils
                 {
                     // Runs after a successful connect on every path, including after return true,
                     // so the connection is always dropped.
-                    WNetCancelConnection2(networkPath, 1, true);
+                    WNetCancelConnection2(networkPath, ConnectUpdateProfile, true);
                 }
             }
             catch (Exception ex)
@@ -578,7 +577,7 @@ namespace AdUtils
                     }
                     else
                     {
-                        inParams["CommandLine"] = string.Format(@"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""");
+                        inParams["CommandLine"] = @"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""";
                     }
 
 
@@ -672,7 +671,7 @@ namespace AdUtils
                 }
                 else
                 {
-                    innerCommand = string.Format(@"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""");
+                    innerCommand = @"""\\" + processDetails.remote_pc_name + @"\ADMIN$\ZA_Access.exe"" -qn -s -f1""\\" + processDetails.remote_pc_name + @"\ADMIN$\EvdezaAssistAgent.iss""";
                 }
                 // User and password are escaped for their double-quoted slots. The whole inner
                 // command gets one more pair of quotes for cmd.exe /c. With domain "CORP" and user
@@ -882,9 +881,6 @@ namespace AdUtils
 
             try
             {
-                var st = new StackFrame(3, true);
-                var fileName = st.GetFileName();
-                var lineNo = st.GetFileLineNumber().ToString();
                 var m = (new StackTrace(3)).GetFrame(0).GetMethod();
                 var functionName = m.Name;
                 methodName = " " + functionName + "()   ";
@@ -900,8 +896,8 @@ namespace AdUtils
 
         private void WriteFormattedLog(LogLevel level, string text)
         {
-            var cur_time1 = DateTime.Now.ToString(DateTimeFormat);
-            var cur_time2 = DateTime.Now.ToString("HH:mm:ss:ffff");
+            var cur_date = DateTime.Now.ToString(DateTimeFormat);
+            var cur_time = DateTime.Now.ToString("HH:mm:ss:ffff");
             var pid = Process.GetCurrentProcess().Id.ToString();
 
             string pretext;
@@ -910,31 +906,31 @@ namespace AdUtils
             switch (level)
             {
                 case LogLevel.TRACE:
-                    pretext = cur_time1 + " " + cur_time2 + " |" + pid + "| [TRACE]   ";
+                    pretext = cur_date + " " + cur_time + " |" + pid + "| [TRACE]   ";
                     break;
 
                 case LogLevel.INFO:
-                    pretext = cur_time1 + " " + cur_time2 + " |" + pid + "| [INFO]    ";
+                    pretext = cur_date + " " + cur_time + " |" + pid + "| [INFO]    ";
                     break;
 
                 case LogLevel.DEBUG:
-                    pretext = cur_time1 + " " + cur_time2 + " |" + pid + "| [DEBUG]   ";
+                    pretext = cur_date + " " + cur_time + " |" + pid + "| [DEBUG]   ";
                     break;
 
                 case LogLevel.WARNING:
-                    pretext = cur_time1 + " " + cur_time2 + " |" + pid + "| [WARNING] ";
+                    pretext = cur_date + " " + cur_time + " |" + pid + "| [WARNING] ";
                     break;
 
                 case LogLevel.ERROR:
-                    pretext = cur_time1 + " " + cur_time2 + " |" + pid + "| [ERROR]   ";
+                    pretext = cur_date + " " + cur_time + " |" + pid + "| [ERROR]   ";
                     break;
 
                 case LogLevel.FATAL:
-                    pretext = cur_time1 + " " + cur_time2 + " |" + pid + "| [FATAL]   ";
+                    pretext = cur_date + " " + cur_time + " |" + pid + "| [FATAL]   ";
                     break;
 
                 default:
-                    pretext = cur_time1 + " " + cur_time2;
+                    pretext = cur_date + " " + cur_time;
                     break;
             }
 

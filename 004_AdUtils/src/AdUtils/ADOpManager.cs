@@ -36,7 +36,7 @@ namespace AdUtils
                         Logger.Log.Info("DO_DEPLOYMENT");
                         if (commandData.network == (int)NetworkType.Domain)
                         {
-                            var networkPCInstallationResonse = new install_agent_json_response_template();
+                            install_agent_json_response_template networkPCInstallationResonse;
                             if (DllGateInterOp.InterOpWMIRemoteDeployment(commandData, somData, out networkPCInstallationResonse))
                             {
                                 Logger.Log.Info("Deployment success via WMI");

@@ -203,8 +203,8 @@ namespace AdUtils
             // trimmed before combining.
             var baseDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');
             var exeInstallerPath = System.IO.Path.Combine(baseDir, "AssistURSInstaller", "VelraVex.exe");
-            var issFilePath = System.IO.Path.Combine(baseDir, "Resource", "Tools", "EvdezaAssistAgent.iss");
-            var assistDistributionAgentPath = System.IO.Path.Combine(baseDir, "AssistURSInstaller", "AssistDistributionAgent.exe");
+            var issFilePath = System.IO.Path.Combine(baseDir, "Resource", "Tools", EnumDictionary.EvdezaAssistAgentIss);
+            var assistDistributionAgentPath = System.IO.Path.Combine(baseDir, "AssistURSInstaller", EnumDictionary.AssistDistributionAgentExe);
             var unattendedDeviceRegister = batch.installation_arguments?.unattended_device_register ?? "";
             var productId = batch.installation_arguments?.product_id ?? 0;
             var webServer = batch.command_api_data?.web_server ?? "";

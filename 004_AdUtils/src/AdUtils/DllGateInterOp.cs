@@ -29,7 +29,7 @@ namespace AdUtils
                 processDetailsFrozen.password = encryptedPassword;
                 
                 if (ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.exe_installer_source_file_path, @"VelraVex.exe")
-                    && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.iss_source_file_path, @"EvdezaAssistAgent.iss")
+                    && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.iss_source_file_path, EvdezaAssistAgentIss)
                     && ADActionUtil.AssistDistributionAgentRemoteInvokeInstaller(processDetailsFrozen))
                 {
                     installationRetFlag = ErrorCode.AssistDistributionAgentDeploymentSuccess;
@@ -57,7 +57,7 @@ namespace AdUtils
             {
                 if (ADActionUtil.EstablishWMIConnection(processDetails)
                     && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.exe_installer_source_file_path, @"VelraVex.exe")
-                    && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.iss_source_file_path, @"EvdezaAssistAgent.iss")
+                    && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.iss_source_file_path, EvdezaAssistAgentIss)
                     && ADActionUtil.WMIConnectAndInvokeInstaller(processDetails))
                 {
                     installationRetFlag = ErrorCode.WmiDeploymentSuccess;

@@ -203,7 +203,7 @@ namespace AdUtils
                 {
                     response_code = (int)errorCode,
                     response_message = EnumDictionary.ErrorDescriptions[errorCode],
-                    is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false
+                    is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode)
                 };
             }
             else
@@ -212,7 +212,7 @@ namespace AdUtils
                 {
                     response_code = (int)errorCode,
                     response_message = response,
-                    is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false
+                    is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode)
                 };
             }
 
@@ -231,7 +231,7 @@ namespace AdUtils
             credential_validation_json_response_template responseJson = new credential_validation_json_response_template();
             responseJson.som_action_id = somData.som_action_id;
             responseJson.domain_id = somData.domain_id;
-            responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false;
+            responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode);
             responseJson.error_code = (int)errorCode;
             responseJson.domain_guid = "";
 
@@ -260,7 +260,7 @@ namespace AdUtils
             responseJson.domain_id = somData.domain_id;
             responseJson.domain_name = somData.domain_name ?? "";
             responseJson.computers_count = somData.computers_count;
-            responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false;
+            responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode);
             responseJson.error_code = (int)errorCode;
             responseJson.domain_guid = somData.domain_guid ?? "";
             responseJson.computers = somData.computers;
@@ -289,7 +289,7 @@ namespace AdUtils
             responseJson.som_action_id = somData.som_action_id;
             responseJson.name = somData.name;
             responseJson.guid = somData.guid;
-            responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode) ? true : false;
+            responseJson.is_success = EnumDictionary.SuccessErrorCodes.Contains(errorCode);
             responseJson.installation_status = responseJson.is_success ? 1 : 0;
             responseJson.error_code = (int)errorCode;
 

@@ -54,7 +54,7 @@ namespace UnattendedMassDeploymentTool
                 }
                 else
                 {
-                    Program.Logger.Log.Info(String.Format("instance   created"));
+                    Program.Logger.Log.Info("instance   created");
                 }
 
 
