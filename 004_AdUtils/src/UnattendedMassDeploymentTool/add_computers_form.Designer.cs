@@ -169,7 +169,7 @@ namespace UnattendedMassDeploymentTool
             this.deploy_button.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.deploy_button.Click += new System.EventHandler(this.deploy_button_Click);
             this.deploy_button.MouseLeave += new System.EventHandler(this.deploy_button_MouseLeave);
-            this.deploy_button.MouseHover += new System.EventHandler(this.label7_MouseHover);
+            this.deploy_button.MouseHover += new System.EventHandler(this.deploy_button_MouseHover);
             // 
             // selected_computers
             // 

@@ -133,8 +133,7 @@ namespace UnattendedMassDeploymentTool
             // Drawing a border with a color dim gray border
             e.Graphics.DrawLine(light_border_pen, 0, 0, list_header_panel.Width - 1, 0);
             e.Graphics.DrawLine(light_border_pen, 0, list_header_panel.Height - 1, list_header_panel.Width - 1, list_header_panel.Height - 1);
-            e
-         .Graphics.DrawLine(dark_border_pen, 0, 0, 0, list_header_panel.Height - 1);
+            e.Graphics.DrawLine(dark_border_pen, 0, 0, 0, list_header_panel.Height - 1);
             e.Graphics.DrawLine(dark_border_pen, list_header_panel.Width - 1, 0, list_header_panel.Width - 1, list_header_panel.Height - 1);
 
             // The split sits at half width, matching the line parent_Paint draws between the two
@@ -172,7 +171,7 @@ namespace UnattendedMassDeploymentTool
         {
             manual_comp_panel.Size = new Size((Size.Width/2), 75);
             manual_comp_panel.Location = new Point(0, Size.Height - 75);
-            manual_comp_list_checkbox.Location = new Point(2, 23);//23
+            manual_comp_list_checkbox.Location = new Point(2, 23);
 
             /**** Action Panel Position Adjust *******/
             add_deploy_panel.Size = new Size((Size.Width/2)-1, 75);
@@ -280,7 +279,7 @@ namespace UnattendedMassDeploymentTool
 
         /********* Controlling Hover lock state **********/
 
-        private void label7_MouseHover(object sender, EventArgs e)
+        private void deploy_button_MouseHover(object sender, EventArgs e)
         {
             if (deploy_button.BackColor.A == 255)
             {
@@ -343,7 +342,7 @@ namespace UnattendedMassDeploymentTool
                 // passed to RunWorkerAsync.
                 domain current_domain = (domain)ui_handle.Argument;
                 InputJsonTemplate template = new InputJsonTemplate();
-                template.command_data.domain_controller_name = current_domain.get_domain_controller_name(); ;
+                template.command_data.domain_controller_name = current_domain.get_domain_controller_name();
                 template.command_data.domain_net_bios_name = current_domain.get_domain_name();
                 template.command_data.username = current_domain.get_username();
                 template.command_data.password = current_domain.get_password();
@@ -763,8 +762,7 @@ namespace UnattendedMassDeploymentTool
         {
             if (manual_comp_list_checkbox.Checked)
             {
-                List<string> comps_array = new List<string>();
-                comps_array = manual_comp_add_txt.Text.Split(',').ToList();
+                List<string> comps_array = manual_comp_add_txt.Text.Split(',').ToList();
                 for (int i = 0; i < comps_array.Count; i++)
                 {
                     // Single quotes are doubled so that a name containing one does not end the
@@ -803,8 +801,7 @@ namespace UnattendedMassDeploymentTool
                 // operator is told.
                 if (manual_comp_add_txt.Text != Resource.manual_comp_txt)
                 {
-                    List<string> comps_array = new List<string>();
-                    comps_array = manual_comp_add_txt.Text.Split(',').ToList();
+                    List<string> comps_array = manual_comp_add_txt.Text.Split(',').ToList();
                     for (int i = 0; i < comps_array.Count; i++)
                     {
                         // Each piece is trimmed before the duplicate check. For example, "PC1,
@@ -989,7 +986,6 @@ namespace UnattendedMassDeploymentTool
                     selected_computers.Rows[e.RowIndex].Cells[0].Value = CheckState.Checked;
                     confirmed_computers++;
                 }
-                MessageBox.Show("usdbhjwhu");
                 if (selected_computers_count == confirmed_computers)
                 {
                     selected_computers_checkbox.Checked = true;

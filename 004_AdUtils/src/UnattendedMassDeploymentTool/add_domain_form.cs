@@ -177,15 +177,14 @@ namespace UnattendedMassDeploymentTool
                 // The fields belong to the UI thread, so they are read there.
                 Invoke((MethodInvoker)delegate
                 {
-                    json_obj.command_data.domain_controller_name = domain_controller_name_txt.Text.ToString();
-                    json_obj.command_data.domain_net_bios_name = domain_name_txt.Text.ToString();
+                    json_obj.command_data.domain_controller_name = domain_controller_name_txt.Text;
+                    json_obj.command_data.domain_net_bios_name = domain_name_txt.Text;
                     json_obj.command_data.username = username_txt.Text;
                     json_obj.command_data.password = password_txt.Text;
                     json_obj.command_data.FQDN = Domain_FQDN_txt.Text;
                 });
 
-                credential_validation_json_response_template json_obj1 = AdUtils.DllGateInterOp.CredentialAuthentication(json_obj.command_data, json_obj.som_data);
-                ui_handle.Result = json_obj1;
+                ui_handle.Result = AdUtils.DllGateInterOp.CredentialAuthentication(json_obj.command_data, json_obj.som_data);
             }
             catch (Exception ex)
             {

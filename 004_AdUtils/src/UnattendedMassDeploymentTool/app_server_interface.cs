@@ -148,7 +148,7 @@ namespace UnattendedMassDeploymentTool
         /// </summary>
         public bool save_current_state(ref string err_msg)
         {
-            Boolean inscribe_permission = false;
+            Boolean append = false;
             try
             {
                 string domains_json_string;
@@ -164,11 +164,11 @@ namespace UnattendedMassDeploymentTool
                 domains_json_string = JsonConvert.SerializeObject(stored_domains, Formatting.Indented);
                 if (!File.Exists(domains_filename))
                 {
-                    inscribe_permission = true;
+                    append = true;
                 }
                 // Append is true only when the file does not exist, so the file always ends up
                 // holding just this JSON.
-                using (StreamWriter sw = new StreamWriter(domains_filename, inscribe_permission))
+                using (StreamWriter sw = new StreamWriter(domains_filename, append))
                 {
                     sw.Write(domains_json_string);
                     sw.Close();
@@ -176,13 +176,13 @@ namespace UnattendedMassDeploymentTool
 
 
                 //computers
-                inscribe_permission = false;
+                append = false;
                 computers_json_string = JsonConvert.SerializeObject(all_computers, Formatting.Indented);
                 if (!File.Exists(computers_filename))
                 {
-                    inscribe_permission = true;
+                    append = true;
                 }
-                using (StreamWriter sw = new StreamWriter(computers_filename, inscribe_permission))
+                using (StreamWriter sw = new StreamWriter(computers_filename, append))
                 {
                     sw.Write(computers_json_string);
                     sw.Close();
