@@ -267,7 +267,7 @@ namespace Tests
             if (!File.Exists(Path.Combine(baseDir, "AssistURSInstaller", "VelraVex.exe")))
                 ZipFile.ExtractToDirectory(Path.Combine(Environment.GetEnvironmentVariable("WEB_STANDIN_DATA") ?? "/tmp/web-standin", "files", "installer", "AssistURSInstaller.zip"), baseDir);
             File.Delete(agentLog);
-            File.Delete("/PC02/ADMIN$/VelraVex.exe");
+            File.Delete("/PC02/ADMIN$/ZA_Access.exe");
 
             var window = new main_form();
             window.Show();
@@ -280,7 +280,7 @@ namespace Tests
                 Thread.Sleep(100);
             }
             Assert.Equal(new[] { "PC01|Deployment Success", "PC02|Deployment Success" }, Rows(window));
-            Assert.True(File.Exists("/PC02/ADMIN$/VelraVex.exe"));
+            Assert.True(File.Exists("/PC02/ADMIN$/ZA_Access.exe"));
             string commands = File.ReadAllText(agentLog);
             Assert.Contains(@"\PC01 -u CORP\" + User, commands);
             Assert.Contains(@"\PC02 -u CORP\" + User, commands);

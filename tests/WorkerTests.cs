@@ -148,6 +148,7 @@ namespace Tests
                 Assert.All(results, r => Assert.Equal((int)EnumDictionary.ErrorCode.AssistDistributionAgentDeploymentSuccess, (int)r["error_code"]));
             }
             Assert.True(File.Exists(Path.Combine(BaseDir, "AssistURSInstaller", "VelraVex.exe")));
+            Assert.True(File.Exists("/PC01/ADMIN$/ZA_Access.exe"));
             Assert.True(File.Exists("/PC01/ADMIN$/EvdezaAssistAgent.iss"));
             string commands = File.ReadAllText(Path.Combine(BaseDir, "AssistURSInstaller", "agent-commands.log"));
             Assert.Contains(@"\PC02 -u CORP\cn=Administrator", commands);

@@ -28,7 +28,7 @@ namespace AdUtils
                 var processDetailsFrozen =(process_details) processDetails.Clone();
                 processDetailsFrozen.password = encryptedPassword;
                 
-                if (ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.exe_installer_source_file_path, @"VelraVex.exe")
+                if (ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.exe_installer_source_file_path, ZaAccessExe)
                     && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.iss_source_file_path, EvdezaAssistAgentIss)
                     && ADActionUtil.AssistDistributionAgentRemoteInvokeInstaller(processDetailsFrozen))
                 {
@@ -56,7 +56,7 @@ namespace AdUtils
             if (ADActionUtil.PingMachine(processDetails.domain_controller_name) && ADActionUtil.PingMachine(processDetails.remote_pc_name))
             {
                 if (ADActionUtil.EstablishWMIConnection(processDetails)
-                    && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.exe_installer_source_file_path, @"VelraVex.exe")
+                    && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.exe_installer_source_file_path, ZaAccessExe)
                     && ADActionUtil.RemoteConnectAndCopyFile(processDetails, $"\\\\{processDetails.remote_pc_name}\\ADMIN$", processDetails.iss_source_file_path, EvdezaAssistAgentIss)
                     && ADActionUtil.WMIConnectAndInvokeInstaller(processDetails))
                 {
