@@ -125,6 +125,7 @@ namespace Tests
         {
             if (Directory.Exists(Path.Combine(BaseDir, "AssistURSInstaller")))
                 Directory.Delete(Path.Combine(BaseDir, "AssistURSInstaller"), true);
+            File.Delete("/PC01/ADMIN$/ZA_Access.exe");
             string device = Guid.NewGuid().ToString();
             string batch = new JObject
             {
